@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using PlayerPrefs = PlayerPrefs2;
 
 
 public class Records

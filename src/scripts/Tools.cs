@@ -15,6 +15,9 @@ public class Tools {
     private static IDictionary numbers;
     private static Color[] allcolors;
 
+    // element edge of a shape is twice this, its height half of it
+    public const float size = 20f;
+
     public static int random (int maxWithout) {
 
         int rand = UnityEngine.Random.Range(0, 10000);

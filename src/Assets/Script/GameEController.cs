@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Threading;
 using UnityEngine;
+using PlayerPrefs = PlayerPrefs2;
 
 public class GameEController : GameController
 {

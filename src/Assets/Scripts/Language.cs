@@ -1,4 +1,5 @@
 using UnityEngine;
+using PlayerPrefs = PlayerPrefs2;
 
 public class Language {
 	public static string KEY_LANGUAGE = "language_key";

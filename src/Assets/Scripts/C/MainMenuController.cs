@@ -1,4 +1,5 @@
 using UnityEngine;
+using PlayerPrefs = PlayerPrefs2;
 using System.Collections;
 using System.Collections.Generic;
 
