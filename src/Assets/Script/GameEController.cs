@@ -618,11 +618,11 @@ public class GameEController : GameController
 		{
 			if (nextStatus == Status.Preparing)
 			{
-				Application.LoadLevel(1);
+				Application.LoadLevel(Application.loadedLevel);
 			}
 			else if(nextStatus == Status.Home)
 			{
-				Application.LoadLevel(0);
+				Application.LoadLevel("MainMenu");
 			}
 		}
 
@@ -817,11 +817,11 @@ public class GameEController : GameController
 		{
 			if (nextStatus == Status.Preparing)
 			{
-				Application.LoadLevel(1);
+				Application.LoadLevel(Application.loadedLevel);
 			}
 			else if(nextStatus == Status.Home)
 			{
-				Application.LoadLevel(0);
+				Application.LoadLevel("MainMenu");
 			}
 		}
 		

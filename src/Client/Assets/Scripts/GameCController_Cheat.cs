@@ -411,9 +411,9 @@ public class GameCController : GameController {
 		// guiShow status
 		if (!guiShow && (guiAlpha == 0)) {
 			if (nextStatus == Status.Preparing) {
-				Application.LoadLevel(1);
+				Application.LoadLevel(Application.loadedLevel);
 			} else if (nextStatus == Status.Home) {
-				Application.LoadLevel(0);
+				Application.LoadLevel("MainMenu");
 			}
 		}
 		
@@ -549,9 +549,9 @@ public class GameCController : GameController {
 		// guiShow status
 		if (!guiShow && (guiAlpha == 0)) {
 			if (nextStatus == Status.Preparing) {
-				Application.LoadLevel(1);
+				Application.LoadLevel(Application.loadedLevel);
 			} else if (nextStatus == Status.Home) {
-				Application.LoadLevel(0);
+				Application.LoadLevel("MainMenu");
 			}
 		}
 		
