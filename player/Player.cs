@@ -153,6 +153,7 @@ public class Player {
 		GameObject shape = new GameObject("coner " + corners);
 		shape.transform.localScale = new Vector3(10, 10, 10);
 		shape.AddComponent<CollisionHit>();
+		shape.AddComponent<Rigidbody>();
 		shape.AddComponent<Collider>().size = new Vector3(4, 4, 4);
 		ParticleEmitter particles = shape.AddComponent<ParticleEmitter>();
 		particles.maxEmission = 50;

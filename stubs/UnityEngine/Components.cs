@@ -11,6 +11,10 @@ namespace UnityEngine {
 		public Vector3 size = new Vector3(1, 1, 1);
 	}
 
+	// marks an object that physics moves: a collider without one is static
+	public class Rigidbody : Component {
+	}
+
 	public class Collision {
 		public GameObject gameObject;
 
@@ -92,15 +96,20 @@ namespace UnityEngine {
 		public AudioClip clip;
 		public bool mute;
 		public float volume = 1f;
+		private bool playing;
 
 		public void Play () {
 			if (clip != null && !mute) {
 				Engine.log.WriteLine("play " + clip.name);
+				playing = true;
 			}
 		}
 
 		public void Stop () {
-			Engine.log.WriteLine("stop");
+			if (playing) {
+				Engine.log.WriteLine("stop");
+				playing = false;
+			}
 		}
 
 		public void PlayOneShot (AudioClip clip) {

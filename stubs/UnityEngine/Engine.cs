@@ -180,6 +180,9 @@ namespace UnityEngine {
 						continue;
 					}
 					bool trigger = a.isTrigger || b.isTrigger;
+					if (!trigger) {
+						separate(a, b);
+					}
 					now.Add((a, b));
 					if (!touching.Contains((a, b))) {
 						send(a.gameObject, trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? b : new Collision(b.gameObject));
@@ -197,6 +200,25 @@ namespace UnityEngine {
 				}
 			}
 			touching = now;
+		}
+
+		// a moving box that overlaps a static one is pushed out along the shorter way
+		private static void separate (Collider a, Collider b) {
+			bool aMoves = a.GetComponent(typeof(Rigidbody)) != null;
+			if (aMoves == (b.GetComponent(typeof(Rigidbody)) != null)) {
+				return;
+			}
+			Collider mover = aMoves ? a : b, wall = aMoves ? b : a;
+			Transform m = mover.transform, w = wall.transform;
+			Vector3 p = m.position;
+			float dx = (m.localScale.x * mover.size.x + w.localScale.x * wall.size.x) / 2 - Math.Abs(p.x - w.position.x);
+			float dz = (m.localScale.z * mover.size.z + w.localScale.z * wall.size.z) / 2 - Math.Abs(p.z - w.position.z);
+			if (dx < dz) {
+				p.x += Math.Sign(p.x - w.position.x) * dx;
+			} else {
+				p.z += Math.Sign(p.z - w.position.z) * dz;
+			}
+			m.position = p;
 		}
 
 		private static bool overlap (Collider a, Collider b) {
