@@ -30,7 +30,7 @@ namespace UnityEngine {
 		private static float time;
 		private static List<GameObject> scene = new List<GameObject>();
 		private static Dictionary<GameObject, float> destroys = new Dictionary<GameObject, float>();
-		private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+		private static List<(Collider, Collider)> touching = new List<(Collider, Collider)>();
 		private static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		public static void add (GameObject root) {
@@ -172,7 +172,7 @@ namespace UnityEngine {
 					colliders.Add(o.collider);
 				}
 			}
-			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			List<(Collider, Collider)> now = new List<(Collider, Collider)>();
 			for (int i = 0; i < colliders.Count; i++) {
 				for (int j = i + 1; j < colliders.Count; j++) {
 					Collider a = colliders[i], b = colliders[j];
