@@ -19,8 +19,16 @@ public class Player {
 		run(args, Console.In, Console.Out);
 	}
 
-	// arguments: [SCENE] [--seed N] [--keyboard]
 	public static void run (string[] args, TextReader input, TextWriter output) {
+		start(args, output);
+		string line;
+		while ((line = input.ReadLine()) != null) {
+			command(line);
+		}
+	}
+
+	// arguments: [SCENE] [--seed N] [--keyboard]
+	public static void start (string[] args, TextWriter output) {
 		int start = 0;
 		keyboard = false;
 		for (int i = 0; i < args.Length; i++) {
@@ -39,14 +47,10 @@ public class Player {
 		Application.platform = keyboard ? RuntimePlatform.OSXEditor : RuntimePlatform.IPhonePlayer;
 		shownButtons = "buttons:";
 		Engine.loadLevel(start);
-
-		string line;
-		while ((line = input.ReadLine()) != null) {
-			command(line.Trim().Split(' '));
-		}
 	}
 
-	private static void command (string[] words) {
+	public static void command (string line) {
+		string[] words = line.Trim().Split(' ');
 		switch (words[0]) {
 		case "wait":
 			for (int frames = (int)Math.Round(float.Parse(words[1]) * 60); frames > 0; frames--) {
