@@ -208,23 +208,27 @@ namespace UnityEngine {
 			if (aMoves == (b.GetComponent(typeof(Rigidbody)) != null)) {
 				return;
 			}
-			Collider mover = aMoves ? a : b, wall = aMoves ? b : a;
-			Transform m = mover.transform, w = wall.transform;
+			Transform m = (aMoves ? a : b).transform, w = (aMoves ? b : a).transform;
+			Vector2 d = depth(a, b);
 			Vector3 p = m.position;
-			float dx = (m.localScale.x * mover.size.x + w.localScale.x * wall.size.x) / 2 - Math.Abs(p.x - w.position.x);
-			float dz = (m.localScale.z * mover.size.z + w.localScale.z * wall.size.z) / 2 - Math.Abs(p.z - w.position.z);
-			if (dx < dz) {
-				p.x += Math.Sign(p.x - w.position.x) * dx;
+			if (d.x < d.y) {
+				p.x += Math.Sign(p.x - w.position.x) * d.x;
 			} else {
-				p.z += Math.Sign(p.z - w.position.z) * dz;
+				p.z += Math.Sign(p.z - w.position.z) * d.y;
 			}
 			m.position = p;
 		}
 
 		private static bool overlap (Collider a, Collider b) {
+			Vector2 d = depth(a, b);
+			return d.x > 0 && d.y > 0;
+		}
+
+		// how far two boxes reach into each other on x and on z
+		private static Vector2 depth (Collider a, Collider b) {
 			Transform ta = a.transform, tb = b.transform;
-			return Math.Abs(ta.position.x - tb.position.x) < (ta.localScale.x * a.size.x + tb.localScale.x * b.size.x) / 2
-				&& Math.Abs(ta.position.z - tb.position.z) < (ta.localScale.z * a.size.z + tb.localScale.z * b.size.z) / 2;
+			return new Vector2((ta.localScale.x * a.size.x + tb.localScale.x * b.size.x) / 2 - Math.Abs(ta.position.x - tb.position.x),
+				(ta.localScale.z * a.size.z + tb.localScale.z * b.size.z) / 2 - Math.Abs(ta.position.z - tb.position.z));
 		}
 	}
 }
