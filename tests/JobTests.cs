@@ -133,7 +133,9 @@ public class JobTests {
 		Assert.Equal(new Color(user.r, user.g, user.b, plane.a), plane);
 		Assert.Contains("10 seconds left", Game.more("wait 2"));
 		Assert.Contains("timeover", Game.more("wait 5"));
-		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInPattern), 15f, 16f);
+		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInColor), 15f, 16f);
+		Assert.InRange(PlayerPrefs.GetFloat(Records.LongestTimeInColor), 15f, 16f);
+		Assert.Equal(0f, PlayerPrefs.GetFloat(Records.TotalTimeInPattern));
 		Assert.Contains("scene 3 GameC", Game.more("tap replay; wait 2"));
 		Assert.Contains("scene 1 MainMenu", Game.more("wait 5; tap pause; wait 0.5; tap home; wait 2"));
 	}
@@ -147,6 +149,8 @@ public class JobTests {
 		Assert.True(Game.user().transform.position.x > x);
 		Assert.Contains("scene 4 GameE", Game.more("tap pause; wait 0.5; tap replay; wait 2"));
 		Assert.Contains("timeover", Game.more("wait 500"));
+		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInEvade), 180f, 500f);
+		Assert.Equal(0f, PlayerPrefs.GetFloat(Records.TotalTimeInPattern));
 		Assert.Contains("scene 1 MainMenu", Game.more("tap home; wait 2"));
 	}
 

@@ -234,7 +234,7 @@ public class GameEController : GameController
 			}
 			case Status.Playing:
 			{
-				currentRecords.timePattern += currentFixedFrameDeltaTime;
+				currentRecords.timeEvade += currentFixedFrameDeltaTime;
 
 				if ((elementManager.allElements().Count-1) < cpuNum)
 				{

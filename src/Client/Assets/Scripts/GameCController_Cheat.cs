@@ -156,7 +156,7 @@ public class GameCController : GameController {
 			break;
 			
 		case Status.Playing:
-			currentRecords.timePattern += timeElapsed;
+			currentRecords.timeColor += timeElapsed;
 			if (( (System.Collections.ICollection)elementManager.allElements()).Count - 1 < cpuNum) {
 				elementManager.addCpuElement();
 			}			
