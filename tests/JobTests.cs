@@ -99,6 +99,7 @@ public class JobTests {
 	[Fact]
 	public void patternRoundPlaysToTimeUpAndSavesTheRecords () {
 		Game.toMainMenu();
+		float played = PlayerPrefs.GetFloat(Records.TotalTimeInGame);
 		string round = Game.run("wait 5; tilt 0.3 -0.5 0; wait 30; tilt -0.5 0.5 0; wait 30; tilt 0.5 0.5 0; wait 60; tilt 0 -0.6 0; wait 200; screen", "GameP", "--seed", "5");
 		Assert.Equal(2, round.Split("oneshot Sounds/SFX/start/count").Length - 1);
 		Assert.Contains("oneshot Sounds/SFX/explosion/explosion", round);
@@ -110,6 +111,7 @@ public class JobTests {
 		Assert.True(PlayerPrefs.GetInt(Records.BestP1) > 1000000);
 		Assert.Equal(PlayerPrefs.GetInt(Records.BestP1), PlayerPrefs.GetInt(Records.BestScoreP));
 		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInPattern), 180f, 260f);
+		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInGame) - played, 323f, 327f);
 		Assert.Contains("scene 2 GameP", Game.more("tap replay; wait 2"));
 	}
 
@@ -128,6 +130,7 @@ public class JobTests {
 	[Fact]
 	public void colorRoundTakesThePlayersColourAndLastsFifteenSeconds () {
 		Game.toMainMenu();
+		float played = PlayerPrefs.GetFloat(Records.TotalTimeInGame);
 		Assert.DoesNotContain("10 seconds left", Game.run("tilt 0.3 -0.5 0; wait 13", "GameC", "--seed", "3"));
 		Color plane = GameObject.Find("Plane").renderer.material.color, user = Game.user().transform.Cast<Transform>().First(t => t.name == "core").renderer.material.color;
 		Assert.Equal(new Color(user.r, user.g, user.b, plane.a), plane);
@@ -136,6 +139,7 @@ public class JobTests {
 		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInColor), 15f, 16f);
 		Assert.InRange(PlayerPrefs.GetFloat(Records.LongestTimeInColor), 15f, 16f);
 		Assert.Equal(0f, PlayerPrefs.GetFloat(Records.TotalTimeInPattern));
+		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInGame) - played, 18f, 22f);
 		Assert.Contains("scene 3 GameC", Game.more("tap replay; wait 2"));
 		Assert.Contains("scene 1 MainMenu", Game.more("wait 5; tap pause; wait 0.5; tap home; wait 2"));
 	}
@@ -143,6 +147,7 @@ public class JobTests {
 	[Fact]
 	public void escapeRoundReplaysAndGoesHome () {
 		Game.toMainMenu();
+		float played = PlayerPrefs.GetFloat(Records.TotalTimeInGame);
 		Game.run("wait 5", "GameE", "--keyboard", "--seed", "3");
 		float x = Game.user().transform.position.x;
 		Game.more("key RIGHT; wait 0.5");
@@ -151,6 +156,7 @@ public class JobTests {
 		Assert.Contains("timeover", Game.more("wait 500"));
 		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInEvade), 180f, 500f);
 		Assert.Equal(0f, PlayerPrefs.GetFloat(Records.TotalTimeInPattern));
+		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInGame) - played, 506f, 510f);
 		Assert.Contains("scene 1 MainMenu", Game.more("tap home; wait 2"));
 	}
 

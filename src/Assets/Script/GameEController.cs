@@ -193,8 +193,6 @@ public class GameEController : GameController
 		{
 			float currentFixedFrameDeltaTime = Time.deltaTime;
 
-			Records.saveInGameTime(currentFixedFrameDeltaTime);
-
 			switch (currentStatus)
 			{
 			case Status.Preparing:

@@ -144,8 +144,6 @@ public class GamePController:GameController
 	{
 		float delt = Time.deltaTime;
 		
-		Records.saveInGameTime(delt);
-		
 		switch(currentStatus)
 		{
 			case Status.Preparing:

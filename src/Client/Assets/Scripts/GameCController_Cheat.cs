@@ -123,8 +123,6 @@ public class GameCController : GameController {
 	private void Update() {
 		float timeElapsed = Time.deltaTime;
 		
-		Records.saveInGameTime(timeElapsed);
-		
 		switch (currentStatus) {
 		case Status.Preparing:
 			if (timers[Timer.Ready] == null) {
