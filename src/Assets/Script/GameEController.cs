@@ -397,7 +397,7 @@ public class GameEController : GameController
 
 		/* show ready time */
 		float nowTimeSinceLevelLoad = Time.timeSinceLevelLoad;
-		float countDown = 4 - nowTimeSinceLevelLoad - (float)timers[Timer.Ready];
+		float countDown = 4 - (nowTimeSinceLevelLoad - (float)timers[Timer.Ready]);
 
 		currentColor = backupColor;
 		currentColor.a = guiAlpha;

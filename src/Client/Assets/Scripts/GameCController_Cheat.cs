@@ -272,7 +272,7 @@ public class GameCController : GameController {
 		Vector2 tempPosi;
 		string tempString;
 		float currentTime = Time.timeSinceLevelLoad;
-		float second = 4 - currentTime - (float)timers[Timer.Ready];
+		float second = 4 - (currentTime - (float)timers[Timer.Ready]);
 		
 		tempcolor = color;
 		tempcolor.a = guiAlpha;
