@@ -200,7 +200,7 @@ public class MainMenuController : MonoBehaviour {
 	}
 	
 	private bool guiButton(Rect inRect, string instring, GUIStyle inguistyle) {
-		bool result = GUI.Button(inRect, instring, inguistyle);;
+		bool result = GUI.Button(inRect, instring, inguistyle);
 		if(result) {
 			audioPlayer.PlayOneShot(Sounds.button());
 		}
@@ -246,7 +246,7 @@ public class MainMenuController : MonoBehaviour {
 		Rect languageRect;
 		GUIStyle languageStyle;
 		while(l < allLanguage.Length) {
-			tempY = (int)(l / 3);
+			tempY = l / 3;
 			
 			tempX = beginX + sx * tempY; 
 			tempY = beginY + sy * y;
@@ -313,11 +313,11 @@ public class MainMenuController : MonoBehaviour {
 		Vector2 tempSize;
 		Vector2 tempPosition;
 		
-		float noseOffx = 0;
+		float titleOffsetX = 0;
 		if(Language.currentLanguage().Equals(Language.LANG_JA)) {
-			noseOffx = - 0.11f;
+			titleOffsetX = - 0.11f;
 		} else if(Language.currentLanguage().Equals(Language.LANG_KO)) {
-			noseOffx = - 0.16f;
+			titleOffsetX = - 0.16f;
 		}
 		
 		//detect keypress or mouse click
@@ -335,7 +335,7 @@ public class MainMenuController : MonoBehaviour {
 		GUI.color = tempColor;
 		tempTexture = (Texture2D)Resources.Load("Textures/Text/" + Language.currentLanguage() + "/logo_part1");
 		tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
-		tempPosition = Tools.guiReposition(new Vector2(0.48f + noseOffx, 0.4f));
+		tempPosition = Tools.guiReposition(new Vector2(0.48f + titleOffsetX, 0.4f));
 		GUI.DrawTexture(new Rect(tempPosition.x - tempSize.x, tempPosition.y - tempSize.y / 2, tempSize.x, tempSize.y), tempTexture);
 		
 		//Logo part2
@@ -344,20 +344,20 @@ public class MainMenuController : MonoBehaviour {
 		GUI.color = tempColor;
 		tempTexture = (Texture2D)Resources.Load("Textures/Text/" + Language.currentLanguage() + "/logo_part2");
 		tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
-		tempPosition = Tools.guiReposition(new Vector2(0.522f + noseOffx, 0.397f));
+		tempPosition = Tools.guiReposition(new Vector2(0.522f + titleOffsetX, 0.397f));
 		GUI.DrawTexture(new Rect(tempPosition.x, tempPosition.y - tempSize.y / 2, tempSize.x, tempSize.y), tempTexture);
 		
 		//transition
 		if(guiShow && guiAlpha > 0f && guiAlpha < 1f) {
 			guiShineAlpha = 0f;
 			guiShineShow = true;
-			tempPosition = new Vector2(0.5f + noseOffx,0.41f);
+			tempPosition = new Vector2(0.5f + titleOffsetX,0.41f);
 			tempPosition.x = tempPosition.x * 2 - 1;
 			tempPosition.y = (1 - tempPosition.y ) * 2 - 1;
 			GameObject titleIcon = GameObject.Find("sMainMenu_icon");
 			Vector3 basePosition = titleIcon.transform.position;
-			Vector2 realWdith = Tools.monitorSize();
-			titleIcon.transform.position = new Vector3(realWdith.x / 3 * tempPosition.x / 2, basePosition.y, realWdith.y / 3 * tempPosition.y / 2);
+			Vector2 monitorSize = Tools.monitorSize();
+			titleIcon.transform.position = new Vector3(monitorSize.x / 3 * tempPosition.x / 2, basePosition.y, monitorSize.y / 3 * tempPosition.y / 2);
 		} else if(guiShow && guiAlpha == 1f) {
 			if(guiShineShow) {
 				guiShineAlpha += 1 / guiFadeTime * Time.deltaTime;
@@ -367,7 +367,7 @@ public class MainMenuController : MonoBehaviour {
 			} else {
 				guiShineAlpha -= 1 / guiFadeTime * Time.deltaTime;
 				if(guiShineAlpha < 0) {
-					guiShineShow = this.transform;
+					guiShineShow = true;
 				}
 			}
 			tempColor = oriColor;
@@ -414,7 +414,7 @@ public class MainMenuController : MonoBehaviour {
 		tempColor = oriColor;
 		tempColor.a = guiAlpha;
 		GUI.color = tempColor;
-		Vector2 position;;
+		Vector2 position;
 		Rect playRect;
 		GUIStyle playStyle;
 		
@@ -638,13 +638,13 @@ public class MainMenuController : MonoBehaviour {
 			
 			Vector2 position;
 			Rect tempRect;
-			GUIStyle tempMGUISkin;
+			GUIStyle tempStyle;
 			if(tutorialPage != 1) {
 				position = Tools.guiReposition(new Vector2(0.08f,0.5f));
 				tempRect = new Rect(position.x - buttonSize / 2, position.y - buttonSize / 2, buttonSize, buttonSize);
-				tempMGUISkin = mainMenuGUIskin.GetStyle("left");
+				tempStyle = mainMenuGUIskin.GetStyle("left");
 				
-				if(guiButton(tempRect, string.Empty, tempMGUISkin)) {
+				if(guiButton(tempRect, string.Empty, tempStyle)) {
 					guiShow = false;
 					tutorialPageNext = tutorialPage - 1;
 				}
@@ -653,9 +653,9 @@ public class MainMenuController : MonoBehaviour {
 			if(tutorialPage != tutorialTotalPage) {
 				position = Tools.guiReposition(new Vector2(0.92f,0.5f));
 				tempRect = new Rect(position.x - buttonSize / 2, position.y - buttonSize / 2, buttonSize, buttonSize);
-				tempMGUISkin = mainMenuGUIskin.GetStyle("right");
+				tempStyle = mainMenuGUIskin.GetStyle("right");
 				
-				if(guiButton(tempRect, string.Empty, tempMGUISkin)) {
+				if(guiButton(tempRect, string.Empty, tempStyle)) {
 					guiShow = false;
 					tutorialPageNext = tutorialPage + 1;
 				}
@@ -663,9 +663,9 @@ public class MainMenuController : MonoBehaviour {
 			
 			position = Tools.guiReposition(new Vector2(0.92f,0.9f));
 			tempRect = new Rect(position.x - buttonSize / 2, position.y - buttonSize / 2, buttonSize, buttonSize);
-			tempMGUISkin = mainMenuGUIskin.GetStyle("skip");
+			tempStyle = mainMenuGUIskin.GetStyle("skip");
 			
-			if(guiButton(tempRect, string.Empty, tempMGUISkin)) {
+			if(guiButton(tempRect, string.Empty, tempStyle)) {
 				guiShow = false;
 				tutorialPageNext = 2;
 				if(currentStatus == Status.Tutorial_Help) {
