@@ -155,7 +155,7 @@ public class GameCController : GameController {
 			
 		case Status.Playing:
 			currentRecords.timeColor += timeElapsed;
-			if (( (System.Collections.ICollection)elementManager.allElements()).Count - 1 < cpuNum) {
+			if (elementManager.allElements().Count - 1 < cpuNum) {
 				elementManager.addCpuElement();
 			}			
 			if (!elementManager.typeOfUser().Equals("coner 8")) {
@@ -230,7 +230,7 @@ public class GameCController : GameController {
 		tempcolor.a = guiAlpha;
 		GUI.color = tempcolor;
 		
-		Texture2D tempTexture = Resources.Load("Textures/Text/" + (int)3) as Texture2D;
+		Texture2D tempTexture = Resources.Load("Textures/Text/" + 3) as Texture2D;
 		Vector2 tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
 		Vector2 tempPosi = Tools.guiReposition(new Vector2(0.48f, 0.37f));
 		GUI.DrawTexture(new Rect(tempPosi.x - tempSize.x / 2, tempPosi.y - tempSize.y / 2, tempSize.x, tempSize.y), tempTexture);
@@ -297,7 +297,7 @@ public class GameCController : GameController {
 				GUI.DrawTexture(new Rect(tempPosi.x - tempSize.x / 2, tempPosi.y - (tempSize.y) / 2, tempSize.x, tempSize.y), tempTexture);
 			}
 		} else if (second >= 3) {
-			tempTexture = Resources.Load("Textures/Text/" + (int)3) as Texture2D;
+			tempTexture = Resources.Load("Textures/Text/" + 3) as Texture2D;
 			tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
 			tempPosi = Tools.guiReposition(new Vector2(0.48f, 0.37f));
 			GUI.DrawTexture(new Rect(tempPosi.x - tempSize.x / 2, tempPosi.y - tempSize.y / 2, tempSize.x, tempSize.y), tempTexture);
@@ -675,7 +675,7 @@ public class GameCController : GameController {
 		lock (lockObject) {
 			System.Collections.IList elements = elementManager.allElements();
 			
-			for (int i = ((System.Collections.ICollection)elements).Count - 1; i >= 0 ; -- i) {
+			for (int i = elements.Count - 1; i >= 0 ; -- i) {
 				if (!elementManager.typeOfElementAtIndex(i).Equals("user")) {
 					float horiMovement = (float)Tools.random((int)(elementManager.maxCpuSpeed * specialModeTime))/100;
 					float verMovement = (float)Tools.random((int)(elementManager.maxCpuSpeed * specialModeTime))/100;
@@ -694,7 +694,7 @@ public class GameCController : GameController {
 	
 	private void cameraMovement() {
 		GameObject cameraObj = GameObject.FindGameObjectWithTag("MainCamera");
-		for (int i = 0; i < (((System.Collections.ICollection)elementManager.allElements()).Count); ++ i) {
+		for (int i = 0; i < elementManager.allElements().Count; ++ i) {
 			GameObject elementObj = null;
 			Vector2 posi = Vector2.zero;
 			if (elementManager.typeOfElementAtIndex(i) == "user") {
@@ -1065,7 +1065,7 @@ public class GameCController : GameController {
 		string inString;
 		
 		lock (lockObject) {
-		for (int k = ((System.Collections.ICollection)tempList).Count - 1; k >= 0; -- k) {
+		for (int k = tempList.Count - 1; k >= 0; -- k) {
 			System.Collections.IList tempDict = tempList[k] as System.Collections.IList;
 			
 			period = currentTime - (float)tempDict[1];
@@ -1081,7 +1081,7 @@ public class GameCController : GameController {
 			tempcolor.a = 1.0f - period / 3.0f;
 			GUI.color = tempcolor;
 			for (int i = inString.Length - 1, j = 9; i >= 0; -- i, -- j) {
-				tempPosi = Tools.guiReposition(new Vector2(0.82f + 0.017f * j, 0.19f + 0.0455f * (((System.Collections.ICollection)tempList).Count - 1 - k)));
+				tempPosi = Tools.guiReposition(new Vector2(0.82f + 0.017f * j, 0.19f + 0.0455f * (tempList.Count - 1 - k)));
 				tempTexture = Tools.numberTexture(inString[i], tempColor);
 				tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
 				GUI.DrawTexture(
@@ -1122,7 +1122,7 @@ public class GameCController : GameController {
 		string inString;
 		
 		lock (lockObject) {
-		for (int k = ((System.Collections.ICollection)tempList).Count - 1; k >= 0; -- k) {
+		for (int k = tempList.Count - 1; k >= 0; -- k) {
 			System.Collections.IList tempDict = tempList[k] as System.Collections.IList;
 			
 			period = currentTime - (float)tempDict[1];
@@ -1142,9 +1142,9 @@ public class GameCController : GameController {
 				tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
 				if (inString.Length - i <= 3) {
 					tempSize.Scale(effectResizeSmall);
-					tempPosi = Tools.guiReposition(new Vector2(0.35f + 0.023f * j, 0.50f + 0.045f * (((System.Collections.ICollection)tempList).Count - 1 - k) - 0.01f));
+					tempPosi = Tools.guiReposition(new Vector2(0.35f + 0.023f * j, 0.50f + 0.045f * (tempList.Count - 1 - k) - 0.01f));
 				} else {
-					tempPosi = Tools.guiReposition(new Vector2(0.35f + 0.023f * j, 0.5f + 0.045f * (((System.Collections.ICollection)tempList).Count - 1 - k)));
+					tempPosi = Tools.guiReposition(new Vector2(0.35f + 0.023f * j, 0.5f + 0.045f * (tempList.Count - 1 - k)));
 				}
 				tempSize.Scale(effectResize);
 				GUI.DrawTexture(
@@ -1216,7 +1216,7 @@ public class GameCController : GameController {
 			break;
 		}
 		
-		scoreAdd = (int)System.Math.Round((float)tempTimeBonus * scoreAdd);
+		scoreAdd = (int)System.Math.Round(tempTimeBonus * scoreAdd);
 		if (scoreAdd != 0) {
 			addDisplayScoreBonus(scoreAdd);
 		}
@@ -1239,7 +1239,7 @@ public class GameCController : GameController {
 				scoreAdd += 19200;
 			}
 			
-			scoreAdd = (int)System.Math.Round((float)tempTimeBonus * scoreAdd);
+			scoreAdd = (int)System.Math.Round(tempTimeBonus * scoreAdd);
 			if (scoreAdd != 0) {
 				addDisplayScoreBonus(scoreAdd);
 			}

@@ -21,7 +21,7 @@ public class PlayerPrefs2
 				XmlTextWriter xmlFilterWriter = new XmlTextWriter (path, System.Text.Encoding.UTF8);
 				xmlFilterWriter.Formatting = Formatting.Indented;  
 				xmlFilterWriter.WriteProcessingInstruction ("xml", "version='1.0' encoding='UTF-8'");  
-				(xmlFilterWriter as XmlWriter).WriteStartElement (rootNodeName);  
+				xmlFilterWriter.WriteStartElement (rootNodeName);  
 				xmlFilterWriter.Close ();  
 			}
 
