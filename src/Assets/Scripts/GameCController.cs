@@ -91,9 +91,9 @@ public class GameCController : GameController {
 			Vector2 screenSize = Tools.monitorSize();
 			Vector3 position = landx.transform.position;
 			if (position.x > 0) {
-				position = new Vector3(screenSize.x / 2 + specialModeTime, position.y, position.z);
+				position = new Vector3(screenSize.x / 2 + 10, position.y, position.z);
 			} else {
-				position = new Vector3(-screenSize.x / 2 - specialModeTime, position.y, position.z);
+				position = new Vector3(-screenSize.x / 2 - 10, position.y, position.z);
 			}
 			landx.transform.position = position;
 		}
@@ -182,12 +182,12 @@ public class GameCController : GameController {
 		
 		// guiShow status
 		if (guiShow) {
-			guiAlpha += (1/1.5f) * Time.deltaTime;
+			guiAlpha += (1/guiFadeTime) * Time.deltaTime;
 			if (guiAlpha > 1.0f) {
 				guiAlpha = 1.0f;
 			}
 		} else {
-			guiAlpha -= (1/1.5f) * Time.deltaTime;
+			guiAlpha -= (1/guiFadeTime) * Time.deltaTime;
 			if (guiAlpha < 0.0f) {
 				guiAlpha = 0.0f;
 			}
@@ -521,12 +521,12 @@ public class GameCController : GameController {
 		for (int i = 0; i < bestStrings.Length; ++ i) {
 			if (PlayerPrefs.GetInt(bestStrings[i]) == currentRecords.score) {
 				if (guiShineShow) {
-					guiShineAlpha += (1/1.5f) * Time.deltaTime;
+					guiShineAlpha += (1/guiFadeTime) * Time.deltaTime;
 					if (guiShineAlpha > 1.0f) {
 						guiShineShow = false;
 					}
 				} else {
-					guiShineAlpha -= (1/1.5f) * Time.deltaTime;
+					guiShineAlpha -= (1/guiFadeTime) * Time.deltaTime;
 					if (guiShineAlpha < 0) {
 						guiShineShow = true;
 					}
@@ -677,8 +677,8 @@ public class GameCController : GameController {
 			
 			for (int i = elements.Count - 1; i >= 0 ; -- i) {
 				if (!elementManager.typeOfElementAtIndex(i).Equals("user")) {
-					float horiMovement = (float)Tools.random((int)(elementManager.maxCpuSpeed * specialModeTime))/100;
-					float verMovement = (float)Tools.random((int)(elementManager.maxCpuSpeed * specialModeTime))/100;
+					float horiMovement = (float)Tools.random((int)(elementManager.maxCpuSpeed * 10.0f))/100;
+					float verMovement = (float)Tools.random((int)(elementManager.maxCpuSpeed * 10.0f))/100;
 					if (Tools.random(2) == 0) {
 						horiMovement = -horiMovement;
 					}
@@ -835,8 +835,8 @@ public class GameCController : GameController {
 			timers[Timer.Special] = specialModeTime;
 			
 			// add time
-			timeCurrent += timeUpS * 6;
-			addDisplayTimeBonus(timeUpS * 6);
+			timeCurrent += 30.0f;
+			addDisplayTimeBonus(30.0f);
 			
 			// userObject size
 			Vector3 scale = userObject.transform.localScale;
@@ -1027,7 +1027,7 @@ public class GameCController : GameController {
 		
 		// number
 		string inString = string.Format("{0:0.00}", timeCurrent);
-		Tools.textColor tempColor = ((timeCurrent > 5)? Tools.textColor.blue: Tools.textColor.red);
+		Tools.textColor tempColor = ((timeCurrent > timeUpS)? Tools.textColor.blue: Tools.textColor.red);
 		for (int i = inString.Length - 1, j = 9; i >= 0; -- i, -- j) {
 			tempTexture = Tools.numberTexture(inString[i], tempColor);
 			tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
@@ -1163,7 +1163,7 @@ public class GameCController : GameController {
 		float tempTimeBonus = 1.0f;
 		switch (elementManager.currentLevel()) {
 		case 1:
-			tempTimeBonus = guiFadeTime;
+			tempTimeBonus = 1.5f;
 			break;
 		
 		case 2:

@@ -139,11 +139,11 @@ public class GameEController : GameController
 				Vector3 landPosition = land.transform.position;
 				if (landPosition.x > 0)
 				{
-					landPosition = new Vector3(monitorSize.x/2+specialModeTime, landPosition.y, landPosition.z);
+					landPosition = new Vector3(monitorSize.x/2+10, landPosition.y, landPosition.z);
 				}
 				else
 				{
-					landPosition = new Vector3(-monitorSize.x/2-specialModeTime, landPosition.y, landPosition.z);
+					landPosition = new Vector3(-monitorSize.x/2-10, landPosition.y, landPosition.z);
 				}
 				land.transform.position = landPosition;
 			}
@@ -271,7 +271,7 @@ public class GameEController : GameController
 
 		if(guiShow)
 		{
-			guiAlpha += 2.0f/3.0f * Time.deltaTime;
+			guiAlpha += 1.0f/guiFadeTime * Time.deltaTime;
 			if(guiAlpha > 1)
 			{
 				guiAlpha = 1;
@@ -279,7 +279,7 @@ public class GameEController : GameController
 		}
 		else
 		{
-			guiAlpha -= 2.0f/3.0f * Time.deltaTime;
+			guiAlpha -= 1.0f/guiFadeTime * Time.deltaTime;
 			if(guiAlpha < 0)
 			{
 				guiAlpha = 0;
@@ -772,7 +772,7 @@ public class GameEController : GameController
 			{
 				if(guiShineShow)
 				{
-					guiShineAlpha += 2.0f/3.0f * Time.deltaTime;
+					guiShineAlpha += 1.0f/guiFadeTime * Time.deltaTime;
 					if(guiShineAlpha > 1)
 					{
 						guiShineShow = false;
@@ -780,7 +780,7 @@ public class GameEController : GameController
 				}
 				else
 				{
-					guiShineAlpha -= 2.0f/3.0f * Time.deltaTime;
+					guiShineAlpha -= 1.0f/guiFadeTime * Time.deltaTime;
 					if(guiShineAlpha < 0)
 					{
 						guiShineShow = true;
@@ -1002,8 +1002,8 @@ public class GameEController : GameController
 			{
 				if (!elementManager.typeOfElementAtIndex(index).Equals("user"))
 				{
-					float moveX = Tools.random((int)(elementManager.maxCpuSpeed*specialModeTime))/100.0f;
-					float moveZ = Tools.random((int)(elementManager.maxCpuSpeed*specialModeTime))/100.0f;
+					float moveX = Tools.random((int)(elementManager.maxCpuSpeed*10f))/100.0f;
+					float moveZ = Tools.random((int)(elementManager.maxCpuSpeed*10f))/100.0f;
 					
 					if(Tools.random(2) == 0)
 					{
@@ -1275,7 +1275,7 @@ public class GameEController : GameController
 
 	void timerAction()
 	{
-		if (timeCurrent > 0 && timeCurrent <= specialModeTime)
+		if (timeCurrent > 0 && timeCurrent <= 10f)
 		{
 			backgroundColorSwap();
 			audioControl(Sounds.time10s());
@@ -1411,7 +1411,7 @@ public class GameEController : GameController
 		/* #0 */
 		string time = string.Format("{0:0.00}", timeCurrent);
 		
-		Tools.textColor addColor = (timeCurrent > specialModeTime) ? Tools.textColor.blue:Tools.textColor.red;
+		Tools.textColor addColor = (timeCurrent > 10f) ? Tools.textColor.blue:Tools.textColor.red;
 		
 		int indexA = time.Length-1;
 		int indexP = 9;
@@ -1589,7 +1589,7 @@ public class GameEController : GameController
 		switch(elementManager.currentLevel())
 		{
 			case 1:
-				factor = guiFadeTime;
+				factor = 1.5f;
 				break;
 			case 2:
 				factor = 2f;

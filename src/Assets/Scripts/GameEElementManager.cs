@@ -763,8 +763,8 @@ public class GameEElementManager
 				localScale.x += (localScale.x +scaleUp < prefabScale.x +maxScaled) ? scaleUp : (prefabScale.x +maxScaled - localScale.x);
 				localScale.z += (localScale.z +scaleUp < prefabScale.z +maxScaled) ? scaleUp : (prefabScale.z +maxScaled - localScale.z);
 			} else {
-				localScale.x -= (localScale.x -oneLevel < prefabScale.x) ? (localScale.x - prefabScale.x) : oneLevel;
-				localScale.z -= (localScale.z -oneLevel < prefabScale.z) ? (localScale.z - prefabScale.z) : oneLevel;
+				localScale.x -= (localScale.x -scaleDown < prefabScale.x) ? (localScale.x - prefabScale.x) : scaleDown;
+				localScale.z -= (localScale.z -scaleDown < prefabScale.z) ? (localScale.z - prefabScale.z) : scaleDown;
 			}
 			element.transform.localScale = localScale;
 		}

@@ -106,11 +106,11 @@ public class GamePController:GameController
 			Vector3 eleposition = elep.transform.position;
 			if(eleposition.x > 0)
 			{
-				eleposition = new Vector3(monitorSize.x/2  + specialModeTime ,eleposition.y,eleposition.z);
+				eleposition = new Vector3(monitorSize.x/2  + 10 ,eleposition.y,eleposition.z);
 			}
 			else
 			{
-				eleposition = new Vector3(-monitorSize.x/2  - specialModeTime ,eleposition.y,eleposition.z);
+				eleposition = new Vector3(-monitorSize.x/2  - 10 ,eleposition.y,eleposition.z);
 			}
 			elep.transform.position = eleposition;
 		}
@@ -218,7 +218,7 @@ public class GamePController:GameController
 		
 		if(guiShow)
 		{
-			guiAlpha += (1.0f / guiFadeTime) * 1.0f * Time.deltaTime;
+			guiAlpha += (1.0f / guiFadeTime) * Time.deltaTime;
 			if(guiAlpha > 1)
 			{
 				guiAlpha = 1;
@@ -226,7 +226,7 @@ public class GamePController:GameController
 		}
 		else
 		{
-			guiAlpha -= (1.0f / guiFadeTime) * 1.0f * Time.deltaTime;
+			guiAlpha -= (1.0f / guiFadeTime) * Time.deltaTime;
 			if(guiAlpha < 0)
 			{
 				guiAlpha = 0;
