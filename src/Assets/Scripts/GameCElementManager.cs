@@ -244,29 +244,29 @@ public class GameCElementManager
 			Vector2 randomSpeed = Vector2.zero;
 			int from = -1;
 
-			float size = 40f;
+			float size = 2 * Tools.size;
 
 			switch(Tools.random(4)) 
 			{
 			case 0:
 				randomPos.x = Tools.random((int)System.Math.Round(screenSize.x - size)) + size / 2;
 				randomPos.y = screenSize.y + size / 2;
-				from = 2;
+				from = FromUp;
 				break;
 			case 1:
 				randomPos.x = Tools.random((int)System.Math.Round(screenSize.x - size)) + size / 2;
 				randomPos.y = 0 - size / 2;
-				from = 3;
+				from = FromDown;
 				break;
 			case 2:
 				randomPos.x = 0 - size / 2;
 				randomPos.y = Tools.random((int)System.Math.Round(screenSize.y - size)) + size / 2;
-				from = 0;
+				from = FromLeft;
 				break;
 			case 3:
 				randomPos.x = screenSize.x + size / 2;
 				randomPos.y = Tools.random((int)System.Math.Round(screenSize.y - size)) + size / 2;
-				from = 1;
+				from = FromRight;
 				break;
 			}
 			
@@ -278,7 +278,7 @@ public class GameCElementManager
 			{
 				Quaternion rotation = new Quaternion(0, 0, 0, 0);
 				GameObject newObject 
-					= UnityEngine.Object.Instantiate(prefabArr[choice], new Vector3(0, 10, 0), rotation) as GameObject;
+					= UnityEngine.Object.Instantiate(prefabArr[choice], new Vector3(0, Tools.size / 2, 0), rotation) as GameObject;
 				
 				Material[] materialArr = new Material[2];
 				
@@ -602,7 +602,7 @@ public class GameCElementManager
 		if (index >= 0 && index < elements.Count)
 		{
 			Vector3 pos = new Vector3(inpos.x - screenSize.x / 2, 
-			                          10, inpos.y - screenSize.y / 2);
+			                          Tools.size / 2, inpos.y - screenSize.y / 2);
 			
 			((GameObject)(elements[index])).transform.position = pos;
 		}
@@ -825,22 +825,22 @@ public class GameCElementManager
 		{
 		case FromLeft:
 			if (inMove.x <= 0) {
-				inMove.x = 0.1f;
+				inMove.x = scaleUp;
 			}
 			break;
 		case FromRight:
 			if (inMove.x >= 0) {
-				inMove.x = -0.1f;
+				inMove.x = -scaleUp;
 			}
 			break;
 		case FromUp:
 			if (inMove.y >= 0) {
-				inMove.y = -0.1f;
+				inMove.y = -scaleUp;
 			}
 			break;
 		case FromDown:
 			if (inMove.y <= 0) {
-				inMove.y = 0.1f;
+				inMove.y = scaleUp;
 			}
 			break;
 		}
@@ -866,7 +866,7 @@ public class GameCElementManager
 		rotation = new Vector3(270f, rotation.y, rotation.z);
 		element.transform.localRotation = Quaternion.Euler(rotation);
 		element.transform.position = new Vector3(position.x + speed.x, 
-			10, position.z + speed.y);
+			Tools.size / 2, position.z + speed.y);
 
 		elements[index] = element;
 		elementsType[index] = type;

@@ -44,7 +44,7 @@ public class GameEElementManager
 	public const int FromUp = 2;
 	public const int FromDown = 3;
 
-	private float maxUserSpeed = 3f;
+	private float maxUserSpeed = maxUserSpeedNormal;
 	public float maxCpuSpeed = maxCpuSpeedInit;
 
 	private const float oneLevel = 0.5f;
@@ -276,26 +276,26 @@ public class GameEElementManager
 			int fromDirection = -1;
 			
 			// 元素的边长
-			float am = 40f;
+			float edge = 2 * Tools.size;
 			switch (Tools.random(4)) {
 			case 0 :
-				position.x = Tools.random((int)Math.Round(screenSize.x-am))+(am/2);
-				position.y = screenSize.y+(am/2);
+				position.x = Tools.random((int)Math.Round(screenSize.x-edge))+(edge/2);
+				position.y = screenSize.y+(edge/2);
 				fromDirection = FromUp;
 				break;
 			case 1 :
-				position.x = Tools.random((int)Math.Round(screenSize.x-am))+(am/2);
-				position.y = -(am/2);
+				position.x = Tools.random((int)Math.Round(screenSize.x-edge))+(edge/2);
+				position.y = -(edge/2);
 				fromDirection = FromDown;
 				break;
 			case 2 :
-				position.x = -(am/2);
-				position.y = Tools.random((int)Math.Round(screenSize.y-am))+(am/2);
+				position.x = -(edge/2);
+				position.y = Tools.random((int)Math.Round(screenSize.y-edge))+(edge/2);
 				fromDirection = FromLeft;
 				break;
 			case 3 :
-				position.x = screenSize.x+(am/2);
-				position.y = Tools.random((int)Math.Round(screenSize.y-am))+(am/2);
+				position.x = screenSize.x+(edge/2);
+				position.y = Tools.random((int)Math.Round(screenSize.y-edge))+(edge/2);
 				fromDirection = FromRight;
 				break;
 			}
@@ -308,7 +308,7 @@ public class GameEElementManager
 			//对集合类添加这个实体化后的新元素
 			lock(lockObject) {
 				Quaternion rot = new Quaternion(0f, 0f, 0f, 0f);
-				GameObject preFab = UnityEngine.Object.Instantiate(prefabs[prefabIndex], new Vector3(0, 10f, 0), rot) as GameObject;
+				GameObject preFab = UnityEngine.Object.Instantiate(prefabs[prefabIndex], new Vector3(0, Tools.size / 2, 0), rot) as GameObject;
 				//开始实例化之后，进行颜色赋值操作
 				//对于不同的参数，要执行不同的指令
 				Material[] tempMaterials = new Material[2];
@@ -663,7 +663,7 @@ public class GameEElementManager
 	public void setPositionOfElementAtIndex(int index, Vector2 inpos)
 	{
 		if (index >= 0 && index < elements.Count) {
-			Vector3 transPosition = new Vector3(inpos.x-screenSize.x/2, 10, inpos.y-screenSize.y/2);
+			Vector3 transPosition = new Vector3(inpos.x-screenSize.x/2, Tools.size/2, inpos.y-screenSize.y/2);
 			(elements[index] as GameObject).transform.position = transPosition;
 		}
 	}
@@ -894,7 +894,7 @@ public class GameEElementManager
 		rot = new Vector3(270, rot.y, rot.z);
 		element.transform.localRotation = Quaternion.Euler(rot);
 		// 逆转Z轴的坐标，游戏的Z轴
-		element.transform.position = new Vector3(pos.x+v.x, 10.0f, pos.z+v.y);
+		element.transform.position = new Vector3(pos.x+v.x, Tools.size/2, pos.z+v.y);
 		
 		elements[ele] = element;
 		elementsType[ele] = t;

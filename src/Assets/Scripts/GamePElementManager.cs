@@ -232,31 +232,31 @@ public class GamePElementManager {
 				Vector2 pos = Vector2.zero;
 				Vector2 speed = Vector2.zero;
 				int from = -1;
-				float wa = 2 * Tools.size;
+				float edge = 2 * Tools.size;
 				
 //				end positions
 				switch (Tools.random(4)) {
 				case 0:
-					pos.x = Tools.random(((int)Math.Round(screenSize.x - wa))) + wa / 2f;
-					pos.y = screenSize.y + wa / 2f;
+					pos.x = Tools.random(((int)Math.Round(screenSize.x - edge))) + edge / 2f;
+					pos.y = screenSize.y + edge / 2f;
 					
 					from = FromUp;
 					break;
 				case 1:
-					pos.x = Tools.random(((int)Math.Round(screenSize.x - wa))) + wa /2f;
-					pos.y = -wa / 2f;
+					pos.x = Tools.random(((int)Math.Round(screenSize.x - edge))) + edge /2f;
+					pos.y = -edge / 2f;
 					
 					from = FromDown;
 					break;
 				case 2:
-					pos.x = - wa / 2f;
-					pos.y = Tools.random((int)Math.Round((screenSize.y - wa))) + wa / 2f;
+					pos.x = - edge / 2f;
+					pos.y = Tools.random((int)Math.Round((screenSize.y - edge))) + edge / 2f;
 					
 					from = FromLeft;
 					break;
 				case 3:
-					pos.x = screenSize.x + wa / 2f;
-					pos.y = Tools.random((int)Math.Round((screenSize.y - wa))) + wa / 2f;
+					pos.x = screenSize.x + edge / 2f;
+					pos.y = Tools.random((int)Math.Round((screenSize.y - edge))) + edge / 2f;
 					
 					from = FromRight;
 					break;

@@ -201,7 +201,7 @@ public class MainMenuElementManager {
             Vector2 speed = Vector2.zero;
             int from = -1;
 
-            float elesize = 40.0f;
+            float elesize = 2 * Tools.size;
 
             switch (Tools.random(4))
             {
@@ -235,7 +235,7 @@ public class MainMenuElementManager {
             lock(lockObject)
             {
                 Quaternion rotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
-                GameObject element = UnityEngine.Object.Instantiate(allPrefab[index], new Vector3(0.0f, 10.0f, 0.0f), rotation) as GameObject;
+                GameObject element = UnityEngine.Object.Instantiate(allPrefab[index], new Vector3(0.0f, Tools.size / 2, 0.0f), rotation) as GameObject;
 
                 Material[] picMaterial = new Material[2];
                 picMaterial[0] = bodyMaterial(Color.clear);
@@ -553,7 +553,7 @@ public class MainMenuElementManager {
     {
         if (index >= 0 && index < elements.Count)
         {
-            Vector3 pos = new Vector3(inpos.x - screenSize.x / 2, 10.0f, inpos.y - screenSize.y / 2);
+            Vector3 pos = new Vector3(inpos.x - screenSize.x / 2, Tools.size / 2, inpos.y - screenSize.y / 2);
             (elements[index] as GameObject).transform.position = pos;
         }
     }
@@ -748,13 +748,13 @@ public class MainMenuElementManager {
             case MainMenuElementManager.FromRight:
                 if (inMove.x >= 0)
                 {
-                    inMove.x = -0.1f; //move faster from right to left
+                    inMove.x = -scaleUp; //move faster from right to left
                 }
                 break;
             case MainMenuElementManager.FromUp:
                 if (inMove.y >= 0)
                 {
-                    inMove.y = -0.1f; //move faster from up to down
+                    inMove.y = -scaleUp; //move faster from up to down
                 }
                 break;
             case MainMenuElementManager.FromDown:
@@ -785,7 +785,7 @@ public class MainMenuElementManager {
         anglElementRotation = new Vector3(270, anglElementRotation.y, anglElementRotation.z);
         element.transform.localRotation = Quaternion.Euler(anglElementRotation);
 
-        element.transform.position = new Vector3(anglElementPosition.x + speed.x, 10, anglElementPosition.z + speed.y);
+        element.transform.position = new Vector3(anglElementPosition.x + speed.x, Tools.size / 2, anglElementPosition.z + speed.y);
 
         elements[index] = element;
         elementsType[index] = type;
