@@ -191,7 +191,7 @@ public class GameEController : GameController
 	void Update()
 	{
 		{
-			float currentFixedFrameDeltaTime = Time.deltaTime;
+			float deltaTime = Time.deltaTime;
 
 			switch (currentStatus)
 			{
@@ -232,7 +232,7 @@ public class GameEController : GameController
 			}
 			case Status.Playing:
 			{
-				currentRecords.timeEvade += currentFixedFrameDeltaTime;
+				currentRecords.timeEvade += deltaTime;
 
 				if ((elementManager.allElements().Count-1) < cpuNum)
 				{
@@ -241,7 +241,7 @@ public class GameEController : GameController
 
 				if (!elementManager.typeOfUser().Equals("coner 8"))
 				{
-					timeCurrent -= currentFixedFrameDeltaTime;
+					timeCurrent -= deltaTime;
 				}
 
 				userMovement();
@@ -661,7 +661,7 @@ public class GameEController : GameController
 		currentColor.a = guiAlpha;
 		GUI.color = currentColor;
 
-		/* #0 */
+		/* time up */
 		texture2D = Resources.Load("Textures/Text/"+Language.currentLanguage()+"/TIMEUP") as Texture2D;
 		size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 		position = Tools.guiReposition(new Vector2(0.5f,0.25f));
@@ -669,7 +669,7 @@ public class GameEController : GameController
 		GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 
 		String score;		
-		/* #1 */
+		/* score */
 		{
 			texture2D = Resources.Load("Textures/Text/"+Language.currentLanguage()+"/score_7") as Texture2D;
 			size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
@@ -680,22 +680,22 @@ public class GameEController : GameController
 
 			score = string.Format("{0:#,#,#;#,#;0}", currentRecords.score);
 
-			int indexA = score.Length-1;
-			int indexP = 9;
+			int index = score.Length-1;
+			int column = 9;
 
-			while(indexA >= 0)
+			while(index >= 0)
 			{
-				position = Tools.guiReposition(new Vector2(0.6f+0.017f*indexP,0.38f));
-				texture2D = Tools.numberTexture(score[indexA],Tools.textColor.blue);
+				position = Tools.guiReposition(new Vector2(0.6f+0.017f*column,0.38f));
+				texture2D = Tools.numberTexture(score[index],Tools.textColor.blue);
 				size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 				GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 
-				indexA--;
-				indexP--;
+				index--;
+				column--;
 			}
 		}
 
-		/* #2 */
+		/* invincible bonus */
 		{
 			texture2D = Resources.Load("Textures/Text/"+Language.currentLanguage()+"/INVINCIBLE_BOUNS") as Texture2D;
 			size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
@@ -706,22 +706,22 @@ public class GameEController : GameController
 
 			score = string.Format("{0:#,#,#;#,#;0}", currentRecords.invincibleScore);
 			
-			int indexA = score.Length-1;
-			int indexP = 9;
+			int index = score.Length-1;
+			int column = 9;
 			
-			while(indexA >= 0)
+			while(index >= 0)
 			{
-				position = Tools.guiReposition(new Vector2(0.6f+0.017f*indexP,0.45f));
-				texture2D = Tools.numberTexture(score[indexA],Tools.textColor.blue);
+				position = Tools.guiReposition(new Vector2(0.6f+0.017f*column,0.45f));
+				texture2D = Tools.numberTexture(score[index],Tools.textColor.blue);
 				size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 				GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 				
-				indexA--;
-				indexP--;
+				index--;
+				column--;
 			}
 		}
 
-		/* #3 */
+		/* shapes destroyed */
 		{
 			texture2D = Resources.Load("Textures/Text/"+Language.currentLanguage()+"/shaped_destoryed") as Texture2D;
 			size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
@@ -732,18 +732,18 @@ public class GameEController : GameController
 
 			score = string.Format("{0:#,#,#;#,#;0}", currentRecords.crashedPattern);
 			
-			int indexA = score.Length-1;
-			int indexP = 9;
+			int index = score.Length-1;
+			int column = 9;
 			
-			while(indexA >= 0)
+			while(index >= 0)
 			{
-				position = Tools.guiReposition(new Vector2(0.6f+0.017f*indexP,0.52f));
-				texture2D = Tools.numberTexture(score[indexA],Tools.textColor.blue);
+				position = Tools.guiReposition(new Vector2(0.6f+0.017f*column,0.52f));
+				texture2D = Tools.numberTexture(score[index],Tools.textColor.blue);
 				size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 				GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 				
-				indexA--;
-				indexP--;
+				index--;
+				column--;
 			}
 		}
 
@@ -915,10 +915,10 @@ public class GameEController : GameController
 			int index = objectBeHitTag.IndexOf(tagLand);
 			if (index >= 0)
 			{
-				String ofc = objectBeHitTag.Substring(tagLand.Length);
+				String landSide = objectBeHitTag.Substring(tagLand.Length);
 				
 				Vector2 speed = elementManager.speedOfElement(objectHit);
-				if (string.Equals(ofc, "x", StringComparison.CurrentCultureIgnoreCase))
+				if (string.Equals(landSide, "x", StringComparison.CurrentCultureIgnoreCase))
 				{
 					speed.x = 0;
 				}
@@ -1071,22 +1071,20 @@ public class GameEController : GameController
 
 	private void userHitCpu(GameObject userObject, GameObject cpuObject)
 	{
-		string ofuser;
-		bool isHitEqual = false;
+		string cpuType;
+		bool isTransform = false;
 		Comparasion compare;
 		
-		ofuser = elementManager.typeOfElement(cpuObject);
-		if (ofuser != null && !ofuser.Equals("user"))
+		cpuType = elementManager.typeOfElement(cpuObject);
+		if (cpuType != null && !cpuType.Equals("user"))
 		{
 			compare = elementManager.compareConerWithUser(cpuObject);
-			
-			ofuser = elementManager.typeOfElement(cpuObject);
 			
 			if (elementManager.removeElement(cpuObject))
 			{
 				if (!elementManager.typeOfUser().Equals("coner 8"))
 				{
-					int opcode = 0;
+					int lightAction = 0;
 					
 					switch (compare)
 					{
@@ -1095,7 +1093,7 @@ public class GameEController : GameController
 							
 							break;
 						case Comparasion.MoreOne:
-							opcode = 1;
+							lightAction = 1;
 							
 							elementManager.enlargeElement(userObject);
 							
@@ -1105,7 +1103,7 @@ public class GameEController : GameController
 						case Comparasion.Less:
 						case Comparasion.LessOne:
 						case Comparasion.More:
-							opcode = 2;
+							lightAction = 2;
 							
 							if (elementManager.userLightNum() > 0)
 							{
@@ -1114,7 +1112,7 @@ public class GameEController : GameController
 							
 							break;
 						case Comparasion.Same:
-							opcode = 3;
+							lightAction = 3;
 							
 							elementManager.enlargeElement(userObject);
 							
@@ -1132,10 +1130,10 @@ public class GameEController : GameController
 					
 					destroyElementWithAnimation(cpuObject, true);
 					
-					switch (opcode)
+					switch (lightAction)
 					{
 						case 1:
-							isHitEqual = elementManager.userLightAdd(ofuser);
+							isTransform = elementManager.userLightAdd(cpuType);
 							break;
 						case 2:
 							elementManager.userLightReduce();
@@ -1146,11 +1144,11 @@ public class GameEController : GameController
 							break;
 					}
 					
-					scoreTimeProcess(compare, isHitEqual, ofuser);
+					scoreTimeProcess(compare, isTransform, cpuType);
 
-					if(isHitEqual)
+					if(isTransform)
 					{
-						if (ofuser.Equals("coner 7"))
+						if (cpuType.Equals("coner 7"))
 						{
 							userSpecialModeOn(true);
 
@@ -1163,7 +1161,7 @@ public class GameEController : GameController
 						}
 						else
 						{
-							elementManager.replaceElementAtIndexWithType(elementManager.indexOfElement(userObject),ofuser);
+							elementManager.replaceElementAtIndexWithType(elementManager.indexOfElement(userObject),cpuType);
 
 							destroyElementWithAnimation(userObject, false);
 							iPhoneUtils.Vibrate();
@@ -1174,7 +1172,7 @@ public class GameEController : GameController
 				{
 					destroyElementWithAnimation(cpuObject, true);
 					
-					scoreTimeProcess(Comparasion.Empty, false, ofuser);
+					scoreTimeProcess(Comparasion.Empty, false, cpuType);
 				}
 			}
 		}
@@ -1217,8 +1215,8 @@ public class GameEController : GameController
 			specTime -= Time.deltaTime;
 			if (specTime > 0)
 			{
-				float hitNum = 1.25f * elementManager.userLightNum();
-				if (hitNum > specTime+1)
+				float lightTime = 1.25f * elementManager.userLightNum();
+				if (lightTime > specTime+1)
 				{
 					elementManager.userLightReduce();
 				}
@@ -1332,7 +1330,7 @@ public class GameEController : GameController
 		currentColor.a = guiAlpha;
 		GUI.color = currentColor;
 		
-		/* #0 */
+		/* title */
 		texture2D = Resources.Load("Textures/Text/"+Language.currentLanguage()+"/best") as Texture2D;
 		size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 		size.Scale(titleTextScale);
@@ -1340,21 +1338,21 @@ public class GameEController : GameController
 		
 		GUI.DrawTexture(new Rect(position.x - size.x,position.y - size.y/2,size.x,size.y), texture2D);
 		
-		/* #1 */
+		/* number */
 		string score = string.Format("{0:#,#,#;#,#;0}", scoreBest);
 		
-		int indexA = score.Length-1;
-		int indexP = 9;
+		int index = score.Length-1;
+		int column = 9;
 		
-		while(indexA >= 0)
+		while(index >= 0)
 		{
-			position = Tools.guiReposition(new Vector2(0.82f+0.017f*indexP,0.04f));
-			texture2D = Tools.numberTexture(score[indexA],Tools.textColor.blue);
+			position = Tools.guiReposition(new Vector2(0.82f+0.017f*column,0.04f));
+			texture2D = Tools.numberTexture(score[index],Tools.textColor.blue);
 			size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 			GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 
-			indexA--;
-			indexP--;
+			index--;
+			column--;
 		}
 	}
 	
@@ -1370,7 +1368,7 @@ public class GameEController : GameController
 		currentColor.a = guiAlpha;
 		GUI.color = currentColor;
 		
-		/* #0 */
+		/* title */
 		texture2D = Resources.Load("Textures/Text/"+Language.currentLanguage()+"/score") as Texture2D;
 		size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 		size.Scale(titleTextScale);
@@ -1378,21 +1376,21 @@ public class GameEController : GameController
 		
 		GUI.DrawTexture(new Rect(position.x - size.x,position.y - size.y/2,size.x,size.y), texture2D);
 		
-		/* #1 */
+		/* number */
 		string score = string.Format("{0:#,#,#;#,#;0}", currentRecords.score);
 		
-		int indexA = score.Length-1;
-		int indexP = 9;
+		int index = score.Length-1;
+		int column = 9;
 		
-		while(indexA >= 0)
+		while(index >= 0)
 		{
-			position = Tools.guiReposition(new Vector2(0.82f+0.017f*indexP,0.09f));
-			texture2D = Tools.numberTexture(score[indexA],Tools.textColor.blue);
+			position = Tools.guiReposition(new Vector2(0.82f+0.017f*column,0.09f));
+			texture2D = Tools.numberTexture(score[index],Tools.textColor.blue);
 			size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 			GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 			
-			indexA--;
-			indexP--;
+			index--;
+			column--;
 		}
 	}
 	
@@ -1402,39 +1400,39 @@ public class GameEController : GameController
 		Color currentColor;
 		Texture2D texture2D;
 		Vector2 size;
-		Vector2 titleTextScale = new Vector2(0.75f, 0.75f);
+		Vector2 decimalScale = new Vector2(0.75f, 0.75f);
 
 		currentColor = backupColor;
 		currentColor.a = guiAlpha;
 		GUI.color = currentColor;
 
-		/* #0 */
+		/* number */
 		string time = string.Format("{0:0.00}", timeCurrent);
 		
-		Tools.textColor addColor = (timeCurrent > 10f) ? Tools.textColor.blue:Tools.textColor.red;
+		Tools.textColor numberColor = (timeCurrent > 10f) ? Tools.textColor.blue:Tools.textColor.red;
 		
-		int indexA = time.Length-1;
-		int indexP = 9;
+		int index = time.Length-1;
+		int column = 9;
 		
-		while(indexA >= 0)
+		while(index >= 0)
 		{
-			texture2D = Tools.numberTexture(time[indexA],addColor);
+			texture2D = Tools.numberTexture(time[index],numberColor);
 			size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 			
-			if (time.Length-indexA <= 3)
+			if (time.Length-index <= 3)
 			{
-				size.Scale(titleTextScale);
-				position = Tools.guiReposition(new Vector2(0.82f+0.017f*indexP,0.13f));
+				size.Scale(decimalScale);
+				position = Tools.guiReposition(new Vector2(0.82f+0.017f*column,0.13f));
 			}
 			else
 			{
-				position = Tools.guiReposition(new Vector2(0.82f+0.017f*indexP,0.14f));
+				position = Tools.guiReposition(new Vector2(0.82f+0.017f*column,0.14f));
 			}
 
 			GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 			
-			indexA--;
-			indexP--;
+			index--;
+			column--;
 		}
 	}
 
@@ -1442,61 +1440,61 @@ public class GameEController : GameController
 	{
 		lock (lockObject)
 		{
-			IList dict = scoreAddListGui;
-			IList sublist = new ArrayList();
-			sublist.Add(inadded);
-			sublist.Add(Time.timeSinceLevelLoad);
+			IList bonusList = scoreAddListGui;
+			IList bonus = new ArrayList();
+			bonus.Add(inadded);
+			bonus.Add(Time.timeSinceLevelLoad);
 			
-			dict.Add(sublist);
+			bonusList.Add(bonus);
 		}
 	}
 	
 	private void manageScoreBouns()
 	{
-		Tools.textColor addColor = Tools.textColor.blue;
+		Tools.textColor numberColor = Tools.textColor.blue;
 
-		IList dict = scoreAddListGui;
+		IList bonusList = scoreAddListGui;
 		Color backupColor = GUI.color;
 		Color currentColor;
 		Texture2D texture2D;
 		Vector2 size, position;
 		
 		float timeNow = Time.timeSinceLevelLoad;
-		float alphaChange;
+		float passedTime;
 
 		string score;
 
 		lock (lockObject)
 		{
-			for (int onside = dict.Count-1; onside >= 0; onside--)
+			for (int i = bonusList.Count-1; i >= 0; i--)
 			{
-				IList sublist = dict[onside] as IList;
-				alphaChange = timeNow-(float)sublist[1];
+				IList bonus = bonusList[i] as IList;
+				passedTime = timeNow-(float)bonus[1];
 				
-				if (alphaChange > 5)
+				if (passedTime > 5)
 				{
-					dict.RemoveAt(onside);
+					bonusList.RemoveAt(i);
 				}
 				else
 				{
-					score = string.Format("{0:+#,#,#;+#,#;0}", sublist[0]);
+					score = string.Format("{0:+#,#,#;+#,#;0}", bonus[0]);
 
 					currentColor = backupColor;
-					currentColor.a = (1-alphaChange/3.0f);
+					currentColor.a = (1-passedTime/3.0f);
 					GUI.color = currentColor;
 					
 					int index = score.Length-1;
-					int indexP = 9;
+					int column = 9;
 					
 					while(index >= 0)
 					{
-						position = Tools.guiReposition(new Vector2(0.82f+0.017f*indexP,0.19f+0.0455f*(dict.Count-1-onside)));
-						texture2D = Tools.numberTexture(score[index],addColor);
+						position = Tools.guiReposition(new Vector2(0.82f+0.017f*column,0.19f+0.0455f*(bonusList.Count-1-i)));
+						texture2D = Tools.numberTexture(score[index],numberColor);
 						size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 						GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 						
 						index--;
-						indexP--;
+						column--;
 					}
 				}
 			}
@@ -1507,75 +1505,75 @@ public class GameEController : GameController
 	{
 		lock (lockObject)
 		{
-			IList dict = timeAddListGui;
-			IList sublist = new ArrayList();
-			sublist.Add(inadded);
-			sublist.Add(Time.timeSinceLevelLoad);
+			IList bonusList = timeAddListGui;
+			IList bonus = new ArrayList();
+			bonus.Add(inadded);
+			bonus.Add(Time.timeSinceLevelLoad);
 			
-			dict.Add(sublist);
+			bonusList.Add(bonus);
 		}
 	}
 
 	private void manageTimeBouns()
 	{
-		Tools.textColor addColor = Tools.textColor.blue;
+		Tools.textColor numberColor = Tools.textColor.blue;
 
-		IList dict = timeAddListGui;
+		IList bonusList = timeAddListGui;
 		Color backupColor = GUI.color;
 		Color currentColor;
 		Texture2D texture2D;
 		Vector2 size, position;
-		Vector2 titleTextScale = new Vector2(1.7f, 1.7f);
-		Vector2 smallscale = new Vector2(0.75f, 0.75f);
+		Vector2 numberScale = new Vector2(1.7f, 1.7f);
+		Vector2 decimalScale = new Vector2(0.75f, 0.75f);
 
 		float timeNow = Time.timeSinceLevelLoad;
-		float alphaChange;
+		float passedTime;
 
 		string time;
 
 		lock (lockObject)
 		{
-			for (int onside = dict.Count - 1; onside >= 0; onside--)
+			for (int i = bonusList.Count - 1; i >= 0; i--)
 			{
-				IList sublist = dict[onside] as IList;
-				alphaChange = timeNow-(float)sublist[1];
+				IList bonus = bonusList[i] as IList;
+				passedTime = timeNow-(float)bonus[1];
 				
-				if (alphaChange > 5)
+				if (passedTime > 5)
 				{
-					dict.RemoveAt(onside);
+					bonusList.RemoveAt(i);
 				}
 				else
 				{
-					time = string.Format("{0:+0.00;-0.00;0.00;}", sublist[0]);
+					time = string.Format("{0:+0.00;-0.00;0.00;}", bonus[0]);
 					
 					currentColor = backupColor;
-					currentColor.a = (1-alphaChange/3.0f);
+					currentColor.a = (1-passedTime/3.0f);
 					GUI.color = currentColor;
 					
-					int indexA = time.Length-1;
-					int indexP = 9;
+					int index = time.Length-1;
+					int column = 9;
 					
-					while(indexA >= 0)
+					while(index >= 0)
 					{
-						texture2D = Tools.numberTexture(time[indexA],addColor);
+						texture2D = Tools.numberTexture(time[index],numberColor);
 						size = Tools.guiResize(new Vector2(texture2D.width,texture2D.height));
 						
-						if (time.Length-indexA <= 3)
+						if (time.Length-index <= 3)
 						{
-							size.Scale(smallscale);
-							position = Tools.guiReposition(new Vector2(0.35f+0.023f*indexP,0.5f+0.045f*(dict.Count-1-onside)-0.01f));
+							size.Scale(decimalScale);
+							position = Tools.guiReposition(new Vector2(0.35f+0.023f*column,0.5f+0.045f*(bonusList.Count-1-i)-0.01f));
 						}
 						else
 						{
-							position = Tools.guiReposition(new Vector2(0.35f+0.023f*indexP,0.5f+0.045f*(dict.Count-1-onside)));
+							position = Tools.guiReposition(new Vector2(0.35f+0.023f*column,0.5f+0.045f*(bonusList.Count-1-i)));
 						}
 						
-						size.Scale(titleTextScale);
+						size.Scale(numberScale);
 
 						GUI.DrawTexture(new Rect(position.x - size.x/2,position.y - size.y/2,size.x,size.y), texture2D);
 						
-						indexA--;
-						indexP--;
+						index--;
+						column--;
 					}
 				}
 			}
@@ -1744,33 +1742,33 @@ public class GameEController : GameController
 		{
 			timers.Add(Timer.BGcolor,1);
 		}
-		int indexSide = (int)timers[Timer.BGcolor];
-		if (indexSide == 0)
+		int direction = (int)timers[Timer.BGcolor];
+		if (direction == 0)
 		{
-			indexSide = 1;
+			direction = 1;
 		}
 		
 		float delta = Time.deltaTime*1/0.45f;
-		GameObject gameEGround = GameObject.Find("Plane");
-		Material bKMaterail = gameEGround.renderer.material;
-		Color backupColor = bKMaterail.color;
-		float newRed = backupColor.r+delta*indexSide;
+		GameObject plane = GameObject.Find("Plane");
+		Material planeMaterial = plane.renderer.material;
+		Color planeColor = planeMaterial.color;
+		float newRed = planeColor.r+delta*direction;
 		if (newRed < 0.5)
 		{
-			backupColor.r = 0.5f;
-			indexSide = 1;
+			planeColor.r = 0.5f;
+			direction = 1;
 		}
 		else if (newRed > 1)
 		{
-			backupColor.r = 1;
-			indexSide = -1;
+			planeColor.r = 1;
+			direction = -1;
 		}
 		else
 		{
-			backupColor.r = newRed;
+			planeColor.r = newRed;
 		}
-		gameEGround.renderer.material.color = backupColor;
+		plane.renderer.material.color = planeColor;
 		
-		timers[Timer.BGcolor] = indexSide;
+		timers[Timer.BGcolor] = direction;
 	}
 }
