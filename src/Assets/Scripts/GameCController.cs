@@ -737,7 +737,6 @@ public class GameCController : GameController {
 		Comparasion result = elementManager.compareConerWithUser(cpuObject);
 		// remove cpuObject from elementManager
 		
-		string tempStr = elementManager.typeOfElement(cpuObject);
 		if (elementManager.removeElement(cpuObject)) {
 			// if special mode
 			if (!elementManager.typeOfUser().Equals("coner 8")) {
@@ -788,7 +787,7 @@ public class GameCController : GameController {
 				
 				switch (processType) {
 				case 1:
-					transformMode = elementManager.userLightAdd(tempStr);
+					transformMode = elementManager.userLightAdd(cpuType);
 					break;
 					
 				case 2:
@@ -802,24 +801,24 @@ public class GameCController : GameController {
 				}
 				
 				// score & time display
-				scoreTimeProcess(result, transformMode, tempStr);
+				scoreTimeProcess(result, transformMode, cpuType);
 				
 				if (transformMode == true) {
-					if (tempStr.Equals("coner 7")) {
+					if (cpuType.Equals("coner 7")) {
 						userSpecialModeOn(true);
 						elementManager.replaceElementAtIndexWithType(elementManager.indexOfElement(userObject), "coner 8");
 						destroyElementWithAnimation(userObject, false);
 						iPhoneUtils.Vibrate();
 						currentRecords.transformSuper ++;
 					} else {
-						elementManager.replaceElementAtIndexWithType(elementManager.indexOfElement(userObject), tempStr);
+						elementManager.replaceElementAtIndexWithType(elementManager.indexOfElement(userObject), cpuType);
 						destroyElementWithAnimation(userObject, false);
 						iPhoneUtils.Vibrate();
 					}
 				}
 			} else {
 				destroyElementWithAnimation(cpuObject, true);
-				scoreTimeProcess(Comparasion.Empty, false, tempStr);
+				scoreTimeProcess(Comparasion.Empty, false, cpuType);
 			}
 		}
 	}
@@ -867,8 +866,8 @@ public class GameCController : GameController {
 			timer -= Time.deltaTime;
 			
 			if (timer > 0.0f) {
-				float convert = 1.25f * elementManager.userLightNum();
-				if (convert > timer + 1.0f) {
+				float lightTime = 1.25f * elementManager.userLightNum();
+				if (lightTime > timer + 1.0f) {
 					elementManager.userLightReduce();
 				}
 				timers[Timer.Special] = timer;
@@ -932,10 +931,10 @@ public class GameCController : GameController {
 			audioControlOneShot(Sounds.timeover());
 		} else {
 			Color color = GameObject.Find("Plane").renderer.material.color;
-			Color convertTempColor = elementManager.colorOfElementAtIndex(elementManager.indexOfUser());
-			color.r = convertTempColor.r;
-			color.g = convertTempColor.g;
-			color.b = convertTempColor.b;
+			Color userColor = elementManager.colorOfElementAtIndex(elementManager.indexOfUser());
+			color.r = userColor.r;
+			color.g = userColor.g;
+			color.b = userColor.b;
 			GameObject.Find("Plane").renderer.material.color = color;
 		}
 	}
@@ -1027,9 +1026,9 @@ public class GameCController : GameController {
 		
 		// number
 		string inString = string.Format("{0:0.00}", timeCurrent);
-		Tools.textColor tempColor = ((timeCurrent > timeUpS)? Tools.textColor.blue: Tools.textColor.red);
+		Tools.textColor numberColor = ((timeCurrent > timeUpS)? Tools.textColor.blue: Tools.textColor.red);
 		for (int i = inString.Length - 1, j = 9; i >= 0; -- i, -- j) {
-			tempTexture = Tools.numberTexture(inString[i], tempColor);
+			tempTexture = Tools.numberTexture(inString[i], numberColor);
 			tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
 			if (inString.Length - i <= 3) {
 				tempSize.Scale(effectResize);
@@ -1044,15 +1043,15 @@ public class GameCController : GameController {
 	private void addDisplayScoreBonus(int inadded) {
 		lock (lockObject) {
 			System.Collections.IList tempList = scoreAddListGui;
-			System.Collections.IList tempList2 = new System.Collections.ArrayList();
-			tempList2.Add(inadded);
-			tempList2.Add(Time.timeSinceLevelLoad);
-			tempList.Add(tempList2);
+			System.Collections.IList bonus = new System.Collections.ArrayList();
+			bonus.Add(inadded);
+			bonus.Add(Time.timeSinceLevelLoad);
+			tempList.Add(bonus);
 		}
 	}
 	
 	private void manageScoreBouns() {
-		Tools.textColor tempColor = Tools.textColor.blue;
+		Tools.textColor numberColor = Tools.textColor.blue;
 		// temp
 		System.Collections.IList tempList = scoreAddListGui;
 		Color color = GUI.color;
@@ -1066,9 +1065,9 @@ public class GameCController : GameController {
 		
 		lock (lockObject) {
 		for (int k = tempList.Count - 1; k >= 0; -- k) {
-			System.Collections.IList tempDict = tempList[k] as System.Collections.IList;
+			System.Collections.IList bonus = tempList[k] as System.Collections.IList;
 			
-			period = currentTime - (float)tempDict[1];
+			period = currentTime - (float)bonus[1];
 			
 			if (period > 5.0f) {
 				tempList.RemoveAt(k);
@@ -1076,13 +1075,13 @@ public class GameCController : GameController {
 			}
 			
 			// display
-			inString = string.Format("{0:+#,#,#;+#,#;0}", tempDict[0]);
+			inString = string.Format("{0:+#,#,#;+#,#;0}", bonus[0]);
 			tempcolor = color;
 			tempcolor.a = 1.0f - period / 3.0f;
 			GUI.color = tempcolor;
 			for (int i = inString.Length - 1, j = 9; i >= 0; -- i, -- j) {
 				tempPosi = Tools.guiReposition(new Vector2(0.82f + 0.017f * j, 0.19f + 0.0455f * (tempList.Count - 1 - k)));
-				tempTexture = Tools.numberTexture(inString[i], tempColor);
+				tempTexture = Tools.numberTexture(inString[i], numberColor);
 				tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
 				GUI.DrawTexture(
 					new Rect(
@@ -1099,15 +1098,15 @@ public class GameCController : GameController {
 	private void addDisplayTimeBonus(float inadded) {
 		lock (lockObject) {
 			System.Collections.IList tempList = timeAddListGui;
-			System.Collections.IList tempList2 = new System.Collections.ArrayList();
-			tempList2.Add(inadded);
-			tempList2.Add(Time.timeSinceLevelLoad);
-			tempList.Add(tempList2);
+			System.Collections.IList bonus = new System.Collections.ArrayList();
+			bonus.Add(inadded);
+			bonus.Add(Time.timeSinceLevelLoad);
+			tempList.Add(bonus);
 		}
 	}
 	
 	private void manageTimeBouns() {
-		Tools.textColor tempColor = Tools.textColor.blue;
+		Tools.textColor numberColor = Tools.textColor.blue;
 		// temp
 		System.Collections.IList tempList = timeAddListGui;
 		Color color = GUI.color;
@@ -1123,9 +1122,9 @@ public class GameCController : GameController {
 		
 		lock (lockObject) {
 		for (int k = tempList.Count - 1; k >= 0; -- k) {
-			System.Collections.IList tempDict = tempList[k] as System.Collections.IList;
+			System.Collections.IList bonus = tempList[k] as System.Collections.IList;
 			
-			period = currentTime - (float)tempDict[1];
+			period = currentTime - (float)bonus[1];
 			
 			if (period > 5.0f) {
 				tempList.RemoveAt(k);
@@ -1133,12 +1132,12 @@ public class GameCController : GameController {
 			}
 			
 			// display
-			inString = string.Format("{0:+0.00;-0.00;0.00;}", tempDict[0]);
+			inString = string.Format("{0:+0.00;-0.00;0.00;}", bonus[0]);
 			tempcolor = color;
 			tempcolor.a = 1.0f - period / 3.0f;
 			GUI.color = tempcolor;
 			for (int i = inString.Length - 1, j = 9; i >= 0; -- i, -- j) {
-				tempTexture = Tools.numberTexture(inString[i], tempColor);
+				tempTexture = Tools.numberTexture(inString[i], numberColor);
 				tempSize = Tools.guiResize(new Vector2(tempTexture.width, tempTexture.height));
 				if (inString.Length - i <= 3) {
 					tempSize.Scale(effectResizeSmall);
@@ -1160,18 +1159,18 @@ public class GameCController : GameController {
 	}
 	
 	private void scoreTimeProcess(Comparasion incompare, bool isTransform, string cpuType) {
-		float tempTimeBonus = 1.0f;
+		float multiplier = 1.0f;
 		switch (elementManager.currentLevel()) {
 		case 1:
-			tempTimeBonus = 1.5f;
+			multiplier = 1.5f;
 			break;
 		
 		case 2:
-			tempTimeBonus = 2.0f;
+			multiplier = 2.0f;
 			break;
 			
 		case 3:
-			tempTimeBonus = 2.5f;
+			multiplier = 2.5f;
 			break;
 		}
 		// score
@@ -1216,7 +1215,7 @@ public class GameCController : GameController {
 			break;
 		}
 		
-		scoreAdd = (int)System.Math.Round(tempTimeBonus * scoreAdd);
+		scoreAdd = (int)System.Math.Round(multiplier * scoreAdd);
 		if (scoreAdd != 0) {
 			addDisplayScoreBonus(scoreAdd);
 		}
@@ -1239,7 +1238,7 @@ public class GameCController : GameController {
 				scoreAdd += 19200;
 			}
 			
-			scoreAdd = (int)System.Math.Round(tempTimeBonus * scoreAdd);
+			scoreAdd = (int)System.Math.Round(multiplier * scoreAdd);
 			if (scoreAdd != 0) {
 				addDisplayScoreBonus(scoreAdd);
 			}
@@ -1290,34 +1289,34 @@ public class GameCController : GameController {
 		if (direction == 0) {
 			direction = 1;
 		}
-		Color convertTempColor = elementManager.colorOfElementAtIndex(elementManager.indexOfUser());
+		Color userColor = elementManager.colorOfElementAtIndex(elementManager.indexOfUser());
 		
 		GameObject planeObj = GameObject.Find("Plane");
-		Material convertMaterial = planeObj.renderer.material;
-		Color color = convertMaterial.color;
-		float tempR = color.r + Time.deltaTime * direction / 0.225f / (1.0f - convertTempColor.r);
-		float tempG = color.g + Time.deltaTime * direction / 0.225f / (1.0f - convertTempColor.g);
-		float tempB = color.b + Time.deltaTime * direction / 0.225f / (1.0f - convertTempColor.b);
-		if (tempR < convertTempColor.r && tempG < convertTempColor.g && tempB < convertTempColor.b) {
+		Material planeMaterial = planeObj.renderer.material;
+		Color color = planeMaterial.color;
+		float tempR = color.r + Time.deltaTime * direction / 0.225f / (1.0f - userColor.r);
+		float tempG = color.g + Time.deltaTime * direction / 0.225f / (1.0f - userColor.g);
+		float tempB = color.b + Time.deltaTime * direction / 0.225f / (1.0f - userColor.b);
+		if (tempR < userColor.r && tempG < userColor.g && tempB < userColor.b) {
 			direction = 1;
 		} else if (tempR > 1.0f && tempG > 1.0f && tempB > 1.0f) {
 			direction = -1;
 		}
 		
-		if (tempR < convertTempColor.r) {
-			tempR = convertTempColor.r;
+		if (tempR < userColor.r) {
+			tempR = userColor.r;
 		} else if (tempR > 1.0f) {
 			tempR = 1.0f;
 		}
 		
-		if (tempG < convertTempColor.g) {
-			tempG = convertTempColor.g;
+		if (tempG < userColor.g) {
+			tempG = userColor.g;
 		} else if (tempG > 1.0f) {
 			tempG = 1.0f;
 		}
 		
-		if (tempB < convertTempColor.b) {
-			tempB = convertTempColor.b;
+		if (tempB < userColor.b) {
+			tempB = userColor.b;
 		} else if (tempB > 1.0f) {
 			tempB = 1.0f;
 		}
