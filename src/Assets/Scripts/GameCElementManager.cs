@@ -34,7 +34,7 @@ public class GameCElementManager
 	
 	private const float oneLevel 		= 0.5f;
 	private const float maxUserSpeedNormal		= 3f;
-	private const float maxUserSpeedInvisable	= 7.5f;
+	private const float maxUserSpeedInvincible	= 7.5f;
 	private const float maxCpuSpeedInit 	= 1.75f;
 	
 	private const float scaleUp				= 0.1f;
@@ -149,8 +149,7 @@ public class GameCElementManager
 	{
 		Comparasion comparasionResult = Comparasion.Empty;
 		
-		GameObject userElement = elementAtIndex(indexOfUser());
-		Color userColor = colorOfElementAtIndex(indexOfUser());;
+		Color userColor = colorOfElementAtIndex(indexOfUser());
 		Color targetObjectColor = colorOfElement(targetObject);
 		
 		if (userColor == targetObjectColor)
@@ -231,14 +230,12 @@ public class GameCElementManager
 	private int addElementWithTypeAndMarkWithType(string intype, string inmark)
 	{
 		int elementIndex = -1;
-		GameObject[] prefabArr = allPrefab;
-		string[] typeArr = allTypes;
 
 		int choice = Array.IndexOf(allTypes, intype);
 
 		if (choice >= 0 
-		    && choice < prefabArr.Length 
-		    && typeArr[choice].Equals(intype))
+		    && choice < allPrefab.Length 
+		    && allTypes[choice].Equals(intype))
 		{
 			Vector2 randomPos = Vector2.zero;
 			Vector2 randomSpeed = Vector2.zero;
@@ -278,7 +275,7 @@ public class GameCElementManager
 			{
 				Quaternion rotation = new Quaternion(0, 0, 0, 0);
 				GameObject newObject 
-					= UnityEngine.Object.Instantiate(prefabArr[choice], new Vector3(0, Tools.size / 2, 0), rotation) as GameObject;
+					= UnityEngine.Object.Instantiate(allPrefab[choice], new Vector3(0, Tools.size / 2, 0), rotation) as GameObject;
 				
 				Material[] materialArr = new Material[2];
 				
@@ -503,7 +500,7 @@ public class GameCElementManager
 	public void userSpeedUp(bool decision)
 	{
 		if (decision) {
-			maxUserSpeed = maxUserSpeedInvisable;
+			maxUserSpeed = maxUserSpeedInvincible;
 		} else {
 			maxUserSpeed = maxUserSpeedNormal;
 		}
@@ -856,7 +853,7 @@ public class GameCElementManager
 		string type 		= elementsType[index] as string;
 		Vector2 speed		= speedOfElementAtIndex(index);
 
-		Transform transform = element.transform;;
+		Transform transform = element.transform;
 		Vector3 rotation 	= transform.localRotation.eulerAngles;
 		Vector3 position 	= transform.position;
 

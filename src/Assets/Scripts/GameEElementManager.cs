@@ -49,7 +49,7 @@ public class GameEElementManager
 
 	private const float oneLevel = 0.5f;
 	private const float maxUserSpeedNormal = 3f;
-	private const float maxUserSpeedInvisable = 7.5f;
+	private const float maxUserSpeedInvincible = 7.5f;
 	private const float maxCpuSpeedInit = 1.75f;
 	
 	private const float scaleUp = 0.1f;
@@ -263,12 +263,10 @@ public class GameEElementManager
 	{
 		int result = -1;
 		
-		GameObject[] prefabs = allPrefab;
-		string[] types = allTypes;
 	
 		//找到指定的母板
 		int prefabIndex = Array.IndexOf(allTypes, intype);
-		if (prefabIndex >= 0 && prefabIndex < prefabs.Length && types[prefabIndex].Equals(intype)) {
+		if (prefabIndex >= 0 && prefabIndex < allPrefab.Length && allTypes[prefabIndex].Equals(intype)) {
 			
 			Vector2 position = Vector2.zero;
 			Vector2 speed = Vector2.zero;
@@ -308,7 +306,7 @@ public class GameEElementManager
 			//对集合类添加这个实体化后的新元素
 			lock(lockObject) {
 				Quaternion rot = new Quaternion(0f, 0f, 0f, 0f);
-				GameObject preFab = UnityEngine.Object.Instantiate(prefabs[prefabIndex], new Vector3(0, Tools.size / 2, 0), rot) as GameObject;
+				GameObject newObject = UnityEngine.Object.Instantiate(allPrefab[prefabIndex], new Vector3(0, Tools.size / 2, 0), rot) as GameObject;
 				//开始实例化之后，进行颜色赋值操作
 				//对于不同的参数，要执行不同的指令
 				Material[] tempMaterials = new Material[2];
@@ -322,7 +320,7 @@ public class GameEElementManager
 			
 				int num = 0;
 				//对实例化后的改类型罗译遍历设置
-				foreach (Transform t in preFab.transform) {
+				foreach (Transform t in newObject.transform) {
 					//核心模块设置
 					if (intype.Equals(Type8)) {
 						//如果是白色的球形，每个一个都不一样
@@ -354,7 +352,7 @@ public class GameEElementManager
 				}
 
 				//修改粒子特效的颜色
-				ParticleAnimator animator = preFab.GetComponent(typeof(ParticleAnimator)) as ParticleAnimator;
+				ParticleAnimator animator = newObject.GetComponent(typeof(ParticleAnimator)) as ParticleAnimator;
 				if (animator) {
 					animator.colorAnimation = particleColor(animator, colorBegin);	
 				}
@@ -362,10 +360,10 @@ public class GameEElementManager
 				//判断是不是用户，然后设置不同碰撞强度
 				if (!inmark.Equals(TypeUser)) {
 					// 如果不是用户，就是CPU
-					preFab.collider.isTrigger = true;
+					newObject.collider.isTrigger = true;
 				}
 
-				result = elements.Add(preFab);
+				result = elements.Add(newObject);
 				//其他的参数，同步添加
 				elementsType.Add(inmark);
 
@@ -373,7 +371,7 @@ public class GameEElementManager
 
 				elementsFrom.Add(fromDirection);
 
-				setPositionOfElement(preFab, position);
+				setPositionOfElement(newObject, position);
 			}
 		}
 
@@ -558,7 +556,7 @@ public class GameEElementManager
 	public void userSpeedUp(bool decision)
 	{
 		if (decision) {
-			maxUserSpeed = maxUserSpeedInvisable;
+			maxUserSpeed = maxUserSpeedInvincible;
 		} else {
 			maxUserSpeed = maxUserSpeedNormal;
 		}
@@ -846,8 +844,8 @@ public class GameEElementManager
 	public void userMovement(Vector2 inMove)
 	{
 		//获得用户的索引
-		int ele = elementsType.IndexOf(TypeUser);
-		elementMovement(elements[ele] as GameObject, inMove);
+		int index = elementsType.IndexOf(TypeUser);
+		elementMovement(elements[index] as GameObject, inMove);
 	}
 
 	public void cpuMovement(GameObject inelement, Vector2 inMove)
@@ -879,16 +877,16 @@ public class GameEElementManager
 	/// <param name="inelement">Inelement.</param>
 	private void elementMovement(GameObject inelement, Vector2 inMove)
 	{
-		int ele = elements.IndexOf(inelement);
+		int index = elements.IndexOf(inelement);
 		GameObject element = inelement;
-		string t = elementsType[ele] as string;
-		Vector2 v = speedOfElementAtIndex(ele);
+		string t = elementsType[index] as string;
+		Vector2 v = speedOfElementAtIndex(index);
 		
 		Transform trans = element.transform;
 		Vector3 rot = trans.localRotation.eulerAngles;
 		Vector3 pos = trans.position;
-		setSpeedOfElementAtIndex(ele, new Vector2(v.x+inMove.x, v.y+inMove.y));
-		v = speedOfElementAtIndex(ele);
+		setSpeedOfElementAtIndex(index, new Vector2(v.x+inMove.x, v.y+inMove.y));
+		v = speedOfElementAtIndex(index);
 		
 		// 修正元素当前面向，永远面相上方
 		rot = new Vector3(270, rot.y, rot.z);
@@ -896,9 +894,9 @@ public class GameEElementManager
 		// 逆转Z轴的坐标，游戏的Z轴
 		element.transform.position = new Vector3(pos.x+v.x, Tools.size/2, pos.z+v.y);
 		
-		elements[ele] = element;
-		elementsType[ele] = t;
-		elementsSpeed[ele] = v;
+		elements[index] = element;
+		elementsType[index] = t;
+		elementsSpeed[index] = v;
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ public class GamePElementManager {
 	
 	private const float oneLevel = 0.35f;
 	private const float maxUserSpeedNormal = 3f;
-	private const float maxUserSpeedInvisable = 7.5f;
+	private const float maxUserSpeedInvincible = 7.5f;
 	public float maxCpuSpeed = 1.775f;
 	private const float maxCpuSpeedInit = 1.775f;
 
@@ -182,10 +182,10 @@ public class GamePElementManager {
 //		parameters
 		int element = -1;
 		int index = -1;
-		int diffeNum = 4;
+		int choices = 4;
 		
-		int regueValue = Tools.random(diffeNum);
-		if (regueValue == 0) {
+		int choice = Tools.random(choices);
+		if (choice == 0) {
 			index = Array.IndexOf(allTypes, typeOfUser()) + 1;
 			while (index > Array.IndexOf(allTypes, Type7)) {
 				index--;
@@ -221,14 +221,9 @@ public class GamePElementManager {
 	private int addElementWithTypeAndMarkWithType(string intype, string inmark) {
 		int result = -1;
 
-		GameObject[] iObjects = allPrefab;
-		string[] iTypes = allTypes;
-		
 		int index = Array.IndexOf(allTypes, intype);
-		if (index >= 0 && index < iObjects.Length) {
-			string itype = iTypes[index];
-			
-			if (itype.Equals(intype)) {
+		if (index >= 0 && index < allPrefab.Length) {
+			if (allTypes[index].Equals(intype)) {
 				Vector2 pos = Vector2.zero;
 				Vector2 speed = Vector2.zero;
 				int from = -1;
@@ -269,9 +264,9 @@ public class GamePElementManager {
 				//				one thread only allow one instantiate action
 				lock (lockObject) {
 //					running
-					Quaternion qua = new Quaternion(0f, 0f, 0f, 0f);
+					Quaternion rotation = new Quaternion(0f, 0f, 0f, 0f);
 					
-					GameObject io = GameObject.Instantiate(iObjects[index], new Vector3(0f, Tools.size / 2, 0f), qua) as GameObject;
+					GameObject newObject = GameObject.Instantiate(allPrefab[index], new Vector3(0f, Tools.size / 2, 0f), rotation) as GameObject;
 //					initial all sub objects
 					
 					Material[] materials = new Material[2];
@@ -281,7 +276,7 @@ public class GamePElementManager {
 					Color color = materials[0].color;
 					
 					int flag = 0;
-					foreach (Transform sub in io.transform) {
+					foreach (Transform sub in newObject.transform) {
 						if (intype.Equals(Type8)) {
 							if (sub.name.StartsWith(PartCore)) {
 								sub.renderer.material.color = colors[0];
@@ -311,20 +306,20 @@ public class GamePElementManager {
 						}
 					}
 					
-					ParticleAnimator pAnimator = io.GetComponent(typeof(ParticleAnimator)) as ParticleAnimator;
+					ParticleAnimator pAnimator = newObject.GetComponent(typeof(ParticleAnimator)) as ParticleAnimator;
 					if (pAnimator) {
 						pAnimator.colorAnimation = particleColor(pAnimator, color);
 					}
 //					sign objects
 					if (!inmark.Equals(TypeUser)) {
-						io.collider.isTrigger = true;
+						newObject.collider.isTrigger = true;
 					}
-					result = elements.Add(io);
+					result = elements.Add(newObject);
 					elementsType.Add(inmark);
 					elementsSpeed.Add(speed);
 					elementsFrom.Add(from);
 					
-					setPositionOfElement(io, pos);
+					setPositionOfElement(newObject, pos);
 				}
 			}
 		}
@@ -356,36 +351,36 @@ public class GamePElementManager {
 				iele.collider.enabled = false;
 
 //				create element
-				int hitem = -1;
+				int newIndex = -1;
 				if (itype.Equals(TypeUser)) {
 					itype = userType;
 					
-					hitem = addUserWithType(intype);
+					newIndex = addUserWithType(intype);
 				} else {
-					hitem = addElementWithType(intype);
+					newIndex = addElementWithType(intype);
 				}
 				
-				if (hitem >= 0) {
+				if (newIndex >= 0) {
 					if (typeOfElementAtIndex(index).Equals(TypeUser) && Array.IndexOf(allTypes, intype) > level - 1) {
 	//					level up
 						level++;
 					}
 					
 //					real element
-					GameObject item = elementAtIndex(hitem);
+					GameObject item = elementAtIndex(newIndex);
 					
 //					add scale user item
-					int tent = Array.IndexOf(allTypes, itype);
+					int typeIndex = Array.IndexOf(allTypes, itype);
 					Vector3 scaleItem = iele.transform.localScale;
-					Vector3 tempScaleItem = allPrefab[tent].transform.localScale;
+					Vector3 tempScaleItem = allPrefab[typeIndex].transform.localScale;
 					
 					Vector3 scaleUser = item.transform.localScale;
 					scaleUser = new Vector3(scaleUser.x + (scaleItem.x - tempScaleItem.x), scaleUser.y + (scaleItem.y - tempScaleItem.y), scaleUser.z + (scaleItem.z - tempScaleItem.z));
 					item.transform.localScale = scaleUser;
 					
 //					element infomation
-					setPositionOfElementAtIndex(hitem, positionOfElementAtIndex(index));
-					setSpeedOfElementAtIndex(hitem, speedOfElementAtIndex(index));
+					setPositionOfElementAtIndex(newIndex, positionOfElementAtIndex(index));
+					setSpeedOfElementAtIndex(newIndex, speedOfElementAtIndex(index));
 					item.transform.rotation = iele.transform.rotation;
 					
 //					remove
@@ -528,7 +523,7 @@ public class GamePElementManager {
 	
 	public void userSpeedUp(bool decision) {
 		if (decision) {
-			maxUserSpeed = maxUserSpeedInvisable;
+			maxUserSpeed = maxUserSpeedInvincible;
 		} else {
 			maxUserSpeed = maxUserSpeedNormal;
 		}

@@ -93,15 +93,15 @@ public class MainMenuElementManager {
 
     private Color[] particleColor(ParticleAnimator pAnimator, Color incolor)
     {
-        Color[] newColors = pAnimator.colorAnimation;
-        Color[] retnewColors = new Color[newColors.Length];
+        Color[] oldColors = pAnimator.colorAnimation;
+        Color[] newColors = new Color[oldColors.Length];
 
-        for (int i = 0; i < newColors.Length - 1; i++)
-            retnewColors[i] = incolor;
+        for (int i = 0; i < oldColors.Length - 1; i++)
+            newColors[i] = incolor;
 
-        retnewColors[retnewColors.Length - 1] = new Color(1.0f, 1.0f, 1.0f, 0.5f);
+        newColors[newColors.Length - 1] = new Color(1.0f, 1.0f, 1.0f, 0.5f);
 
-        return retnewColors;
+        return newColors;
     }
 
     public IList allElements(){
@@ -190,8 +190,6 @@ public class MainMenuElementManager {
     {
         int ret = -1;
 
-        GameObject[] allPrefab = this.allPrefab;
-        string[] allTypes = this.allTypes;
 
         int index = Array.IndexOf(allTypes, intype);
 
@@ -325,39 +323,39 @@ public class MainMenuElementManager {
                 }
                 target.collider.enabled = false;
 
-                int index2 = -1;
+                int newIndex = -1;
                 if (targetType.Equals(TypeUser))
                 {
                     targetType = userType;
-                    index2 = addUserWithType(intype);
+                    newIndex = addUserWithType(intype);
                 }
                 else
                 {
-                    index2 = addElementWithType(intype);
+                    newIndex = addElementWithType(intype);
                 }
 
-                if (index2 >= 0)
+                if (newIndex >= 0)
                 {
                     if (typeOfElementAtIndex(index).Equals(TypeUser) && Array.IndexOf(allTypes, intype) > level - 1)
                     {
                         level = level + 1;
                     }
 
-                    GameObject element2 = elementAtIndex(index2);
+                    GameObject newElement = elementAtIndex(newIndex);
                     int typeIndex = Array.IndexOf(allTypes, targetType);
 
                     Vector3 targetScale = target.transform.localScale;
                     Vector3 prefabScale = allPrefab[typeIndex].transform.localScale;
 
-                    Vector3 newScale = element2.transform.localScale;
+                    Vector3 newScale = newElement.transform.localScale;
                     newScale = new Vector3(newScale.x + (targetScale.x - prefabScale.x), newScale.y + (targetScale.y - prefabScale.y), newScale.z + (targetScale.z - prefabScale.z));
-                    element2.transform.localScale = newScale;
+                    newElement.transform.localScale = newScale;
 
-                    setPositionOfElementAtIndex(index2, positionOfElementAtIndex(index));
+                    setPositionOfElementAtIndex(newIndex, positionOfElementAtIndex(index));
 
-                    setSpeedOfElementAtIndex(index2, speedOfElementAtIndex(index));
+                    setSpeedOfElementAtIndex(newIndex, speedOfElementAtIndex(index));
 
-                    element2.transform.rotation = target.transform.rotation;
+                    newElement.transform.rotation = target.transform.rotation;
 
                     ret = removeElementWithIndex(index);
                 }
@@ -675,7 +673,6 @@ public class MainMenuElementManager {
                 {
                     type = userType;
                 }
-                Vector3 scale = element.transform.localScale;
                 int typeIndex = Array.IndexOf(allTypes, type);
                 Vector3 prefabScale = allPrefab[typeIndex].transform.localScale;
 
@@ -775,17 +772,17 @@ public class MainMenuElementManager {
         string type = elementsType[index] as string;
         Vector2 speed = speedOfElementAtIndex(index);
 
-        Transform anglelElement = element.transform;
-        Vector3 anglElementRotation = anglelElement.localRotation.eulerAngles;
-        Vector3 anglElementPosition = anglelElement.position;
+        Transform elementTransform = element.transform;
+        Vector3 elementRotation = elementTransform.localRotation.eulerAngles;
+        Vector3 elementPosition = elementTransform.position;
 
         setSpeedOfElementAtIndex(index, new Vector2(speed.x + inMove.x, speed.y + inMove.y));
         speed = speedOfElementAtIndex(index);
 
-        anglElementRotation = new Vector3(270, anglElementRotation.y, anglElementRotation.z);
-        element.transform.localRotation = Quaternion.Euler(anglElementRotation);
+        elementRotation = new Vector3(270, elementRotation.y, elementRotation.z);
+        element.transform.localRotation = Quaternion.Euler(elementRotation);
 
-        element.transform.position = new Vector3(anglElementPosition.x + speed.x, Tools.size / 2, anglElementPosition.z + speed.y);
+        element.transform.position = new Vector3(elementPosition.x + speed.x, Tools.size / 2, elementPosition.z + speed.y);
 
         elements[index] = element;
         elementsType[index] = type;
