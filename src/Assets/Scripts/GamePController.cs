@@ -884,11 +884,10 @@ public class GamePController:GameController
 	
 	private void userHitCpu(GameObject userObject, GameObject cpuObject)
 	{
-		string cpuElementType = elementManager.typeOfElement(cpuObject);
-		if(cpuElementType != null && !cpuElementType.Equals("user"))
+		string cpuType = elementManager.typeOfElement(cpuObject);
+		if(cpuType != null && !cpuType.Equals("user"))
 		{
 			Comparasion compare = elementManager.compareConerWithUser(cpuObject);
-			string cpuType = elementManager.typeOfElement(cpuObject);
 			
 			if(elementManager.removeElement(cpuObject))
 			{

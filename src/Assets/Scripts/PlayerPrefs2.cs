@@ -18,11 +18,11 @@ public class PlayerPrefs2
 			xmlfile.XmlResolver = null;
 			// データファイルがない場合はxmlヘッダのみ持つファイルを作成する
 			if (!System.IO.File.Exists (path)) {  
-				XmlTextWriter xmlFilterWriter = new XmlTextWriter (path, System.Text.Encoding.UTF8);
-				xmlFilterWriter.Formatting = Formatting.Indented;  
-				xmlFilterWriter.WriteProcessingInstruction ("xml", "version='1.0' encoding='UTF-8'");  
-				xmlFilterWriter.WriteStartElement (rootNodeName);  
-				xmlFilterWriter.Close ();  
+				XmlTextWriter xmlWriter = new XmlTextWriter (path, System.Text.Encoding.UTF8);
+				xmlWriter.Formatting = Formatting.Indented;  
+				xmlWriter.WriteProcessingInstruction ("xml", "version='1.0' encoding='UTF-8'");  
+				xmlWriter.WriteStartElement (rootNodeName);  
+				xmlWriter.Close ();  
 			}
 
 			xmlfile.Load (path);
