@@ -194,10 +194,10 @@ public class GamePElementManager {
 		
 //		wave product element
 		if (index < 0) {
-			int targetArr = level < Array.IndexOf(allTypes, Type8) ? (level + 1) : Array.IndexOf(allTypes, Type8);
-			int ranArr = Tools.random(targetArr);
+			int typeCount = level < Array.IndexOf(allTypes, Type8) ? (level + 1) : Array.IndexOf(allTypes, Type8);
+			int randomIndex = Tools.random(typeCount);
 			
-			index = ranArr;
+			index = randomIndex;
 		}
 		element = addElementWithType(allTypes[index]);
 		return element;
