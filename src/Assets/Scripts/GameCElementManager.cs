@@ -273,7 +273,7 @@ public class GameCElementManager
 			
 			lock (lockObject)
 			{
-				Quaternion rotation = new Quaternion(0, 0, 0, 0);
+				Quaternion rotation = new Quaternion(0, 0, 0, 1);
 				GameObject newObject 
 					= UnityEngine.Object.Instantiate(allPrefab[choice], new Vector3(0, Tools.size / 2, 0), rotation) as GameObject;
 				

@@ -305,7 +305,7 @@ public class GameEElementManager
 			
 			//对集合类添加这个实体化后的新元素
 			lock(lockObject) {
-				Quaternion rot = new Quaternion(0f, 0f, 0f, 0f);
+				Quaternion rot = new Quaternion(0f, 0f, 0f, 1f);
 				GameObject newObject = UnityEngine.Object.Instantiate(allPrefab[prefabIndex], new Vector3(0, Tools.size / 2, 0), rot) as GameObject;
 				//开始实例化之后，进行颜色赋值操作
 				//对于不同的参数，要执行不同的指令

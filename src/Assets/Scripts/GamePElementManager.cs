@@ -264,7 +264,7 @@ public class GamePElementManager {
 				//				one thread only allow one instantiate action
 				lock (lockObject) {
 //					running
-					Quaternion rotation = new Quaternion(0f, 0f, 0f, 0f);
+					Quaternion rotation = new Quaternion(0f, 0f, 0f, 1f);
 					
 					GameObject newObject = GameObject.Instantiate(allPrefab[index], new Vector3(0f, Tools.size / 2, 0f), rotation) as GameObject;
 //					initial all sub objects

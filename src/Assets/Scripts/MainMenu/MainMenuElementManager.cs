@@ -232,7 +232,7 @@ public class MainMenuElementManager {
 
             lock(lockObject)
             {
-                Quaternion rotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
+                Quaternion rotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
                 GameObject element = UnityEngine.Object.Instantiate(allPrefab[index], new Vector3(0.0f, Tools.size / 2, 0.0f), rotation) as GameObject;
 
                 Material[] picMaterial = new Material[2];
