@@ -63,7 +63,9 @@ public class JobTests {
 		new Records { score = 300000 }.save();
 		Game.more("tap score_UI; wait 3; tap local; wait 3");
 		Assert.Contains("000,003", Game.glyphs());
+		PlayerPrefs.SetFloat(Records.TotalTimeInGame, 25 * 3600);
 		Assert.Contains("buttons: score_UI right", Game.more("tap score_UI; wait 3; tap record; wait 3"));
+		Assert.Contains(":00:52", Game.glyphs());
 		Assert.EndsWith("buttons: score_UI left\n", Game.more("tap right; wait 3; tap right; wait 3"));
 		Game.more("tap score_UI; wait 3; tap global; tap achievement");
 		Assert.Contains("<leaderboard_on>1</leaderboard_on>", Game.saved("saveDataUtoA.xml"));

@@ -980,7 +980,7 @@ public class MainMenuController : MonoBehaviour {
 			
 			if(recordPage == 1) {
 				var t = System.TimeSpan.FromSeconds(PlayerPrefs.GetFloat(recordKey[i]));
-    			recordOut = string.Format("{0:00}:{1:00}:{2:00}", t.Hours, t.Minutes, t.Seconds);
+    			recordOut = string.Format("{0:00}:{1:00}:{2:00}", (int)t.TotalHours, t.Minutes, t.Seconds);
 			} else {
 				recordOut = string.Format("{0:#,#,#;#,#;0}", PlayerPrefs.GetInt(recordKey[i]));
 			}
