@@ -114,6 +114,10 @@ public class JobTests {
 		Assert.Equal(PlayerPrefs.GetInt(Records.BestP1), PlayerPrefs.GetInt(Records.BestScoreP));
 		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInPattern), 180f, 260f);
 		Assert.InRange(PlayerPrefs.GetFloat(Records.TotalTimeInGame) - played, 323f, 327f);
+		// one invincible spell, on level 1: each hit adds 30,000 times 1.5, and so does the summary's bonus
+		int hits = PlayerPrefs.GetInt(Records.InvincibleCrashed);
+		Assert.True(hits > 0 && PlayerPrefs.GetInt(Records.TransformSuper) == 1);
+		Assert.Contains(string.Concat(string.Format("{0:#,#,#;#,#;0}", 45000 * hits).Reverse()), Game.glyphs());
 		Assert.Contains("scene 2 GameP", Game.more("tap replay; wait 2"));
 	}
 

@@ -1180,7 +1180,7 @@ public class GameCController : GameController {
 		switch (incompare) {
 		case Comparasion.Empty:
 			scoreAdd += 30000;
-			currentRecords.invincibleScore += scoreAdd;
+			currentRecords.invincibleScore += (int)System.Math.Round(multiplier * scoreAdd);
 			break;
 			
 		case Comparasion.Same:

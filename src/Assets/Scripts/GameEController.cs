@@ -1604,7 +1604,7 @@ public class GameEController : GameController
 		{
 			case Comparasion.Empty:
 				score += 30000;
-				currentRecords.invincibleScore += score;
+				currentRecords.invincibleScore += (int)Math.Round(factor*score);
 				break;
 			case Comparasion.Same:
 				score += 800;

@@ -1334,7 +1334,7 @@ public class GamePController:GameController
 		{
 			case Comparasion.Empty:
 				scoreAdd += 30000;
-				currentRecords.invincibleScore += scoreAdd;
+				currentRecords.invincibleScore += (int)Math.Round(multiplier * scoreAdd);
 				break;
 			case Comparasion.Same:
 				scoreAdd += 800;
