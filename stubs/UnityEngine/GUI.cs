@@ -31,6 +31,16 @@ namespace UnityEngine {
 		public GUIStyleState active = new GUIStyleState();
 	}
 
+	// OnGUI is called once a frame, for the repaint
+	public enum EventType {
+		Repaint
+	}
+
+	public class Event {
+		public static Event current = new Event();
+		public EventType type = EventType.Repaint;
+	}
+
 	// the skins are scene assets: a style is blank the first time it is asked for
 	public class GUISkin : Object {
 		private Dictionary<string, GUIStyle> styles = new Dictionary<string, GUIStyle>();

@@ -182,12 +182,12 @@ public class GameCController : GameController {
 		
 		// guiShow status
 		if (guiShow) {
-			guiAlpha += (1/guiFadeTime) * Time.deltaTime;
+			guiAlpha += (1/guiFadeTime) * Tools.guiDeltaTime();
 			if (guiAlpha > 1.0f) {
 				guiAlpha = 1.0f;
 			}
 		} else {
-			guiAlpha -= (1/guiFadeTime) * Time.deltaTime;
+			guiAlpha -= (1/guiFadeTime) * Tools.guiDeltaTime();
 			if (guiAlpha < 0.0f) {
 				guiAlpha = 0.0f;
 			}
@@ -279,7 +279,7 @@ public class GameCController : GameController {
 		GUI.color = tempcolor;
 		
 		// time out alarm
-		if ((int)second - (int)(second + Time.deltaTime) != 0) {
+		if ((int)second - (int)(second + Tools.guiDeltaTime()) != 0) {
 			audioControlOneShot(Sounds.ready());
 		}
 		
@@ -329,7 +329,7 @@ public class GameCController : GameController {
 		
 		// go
 		if (guiShineAlpha > 0) {
-			guiShineAlpha -= (1/3.0f) * Time.deltaTime;
+			guiShineAlpha -= (1/3.0f) * Tools.guiDeltaTime();
 			if (guiShineAlpha < 0) {
 				guiShineAlpha = 0;
 			}
@@ -521,12 +521,12 @@ public class GameCController : GameController {
 		for (int i = 0; i < bestStrings.Length; ++ i) {
 			if (PlayerPrefs.GetInt(bestStrings[i]) == currentRecords.score) {
 				if (guiShineShow) {
-					guiShineAlpha += (1/guiFadeTime) * Time.deltaTime;
+					guiShineAlpha += (1/guiFadeTime) * Tools.guiDeltaTime();
 					if (guiShineAlpha > 1.0f) {
 						guiShineShow = false;
 					}
 				} else {
-					guiShineAlpha -= (1/guiFadeTime) * Time.deltaTime;
+					guiShineAlpha -= (1/guiFadeTime) * Tools.guiDeltaTime();
 					if (guiShineAlpha < 0) {
 						guiShineShow = true;
 					}

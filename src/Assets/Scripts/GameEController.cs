@@ -271,7 +271,7 @@ public class GameEController : GameController
 
 		if(guiShow)
 		{
-			guiAlpha += 1.0f/guiFadeTime * Time.deltaTime;
+			guiAlpha += 1.0f/guiFadeTime * Tools.guiDeltaTime();
 			if(guiAlpha > 1)
 			{
 				guiAlpha = 1;
@@ -279,7 +279,7 @@ public class GameEController : GameController
 		}
 		else
 		{
-			guiAlpha -= 1.0f/guiFadeTime * Time.deltaTime;
+			guiAlpha -= 1.0f/guiFadeTime * Tools.guiDeltaTime();
 			if(guiAlpha < 0)
 			{
 				guiAlpha = 0;
@@ -403,7 +403,7 @@ public class GameEController : GameController
 		currentColor.a = guiAlpha;
 		GUI.color = currentColor;
 		
-		if ((int)countDown != (int)(countDown+Time.deltaTime))
+		if ((int)countDown != (int)(countDown+Tools.guiDeltaTime()))
 		{
 			audioControlOneShot(Sounds.ready());
 		}
@@ -488,7 +488,7 @@ public class GameEController : GameController
 		/* show GO */
 		if(guiShineAlpha > 0)
 		{
-			guiShineAlpha -= 1.0f/3.0f * Time.deltaTime;
+			guiShineAlpha -= 1.0f/3.0f * Tools.guiDeltaTime();
 			if(guiShineAlpha < 0)
 			{
 				guiShineAlpha = 0;
@@ -772,7 +772,7 @@ public class GameEController : GameController
 			{
 				if(guiShineShow)
 				{
-					guiShineAlpha += 1.0f/guiFadeTime * Time.deltaTime;
+					guiShineAlpha += 1.0f/guiFadeTime * Tools.guiDeltaTime();
 					if(guiShineAlpha > 1)
 					{
 						guiShineShow = false;
@@ -780,7 +780,7 @@ public class GameEController : GameController
 				}
 				else
 				{
-					guiShineAlpha -= 1.0f/guiFadeTime * Time.deltaTime;
+					guiShineAlpha -= 1.0f/guiFadeTime * Tools.guiDeltaTime();
 					if(guiShineAlpha < 0)
 					{
 						guiShineShow = true;

@@ -218,7 +218,7 @@ public class GamePController:GameController
 		
 		if(guiShow)
 		{
-			guiAlpha += (1.0f / guiFadeTime) * Time.deltaTime;
+			guiAlpha += (1.0f / guiFadeTime) * Tools.guiDeltaTime();
 			if(guiAlpha > 1)
 			{
 				guiAlpha = 1;
@@ -226,7 +226,7 @@ public class GamePController:GameController
 		}
 		else
 		{
-			guiAlpha -= (1.0f / guiFadeTime) * Time.deltaTime;
+			guiAlpha -= (1.0f / guiFadeTime) * Tools.guiDeltaTime();
 			if(guiAlpha < 0)
 			{
 				guiAlpha = 0;
@@ -338,7 +338,7 @@ public class GamePController:GameController
 		GUI.color = newColor;
 		
 		//count sound on every second
-		if((int)remaining - (int)(remaining + Time.deltaTime) != 0)
+		if((int)remaining - (int)(remaining + Tools.guiDeltaTime()) != 0)
 		{
 			audioControlOneShot(Sounds.ready());
 		}
@@ -398,7 +398,7 @@ public class GamePController:GameController
 		//GO! fade out
 		if(guiShineAlpha > 0)
 		{
-			guiShineAlpha -= (1.0f / 3.0f) * Time.deltaTime;
+			guiShineAlpha -= (1.0f / 3.0f) * Tools.guiDeltaTime();
 			if(guiShineAlpha < 0)
 			{
 				guiShineAlpha = 0;
@@ -624,7 +624,7 @@ public class GamePController:GameController
 			{
 				if(guiShineShow)
 				{
-					guiShineAlpha += (1.0f / guiFadeTime) * Time.deltaTime;
+					guiShineAlpha += (1.0f / guiFadeTime) * Tools.guiDeltaTime();
 					if(guiShineAlpha > 1)
 					{
 						guiShineShow = false;
@@ -632,7 +632,7 @@ public class GamePController:GameController
 				}
 				else
 				{
-					guiShineAlpha -= (1.0f / guiFadeTime) * Time.deltaTime;
+					guiShineAlpha -= (1.0f / guiFadeTime) * Tools.guiDeltaTime();
 					if(guiShineAlpha < 0)
 					{
 						guiShineShow = true;

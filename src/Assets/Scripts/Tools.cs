@@ -26,6 +26,12 @@ public class Tools {
         return output;
     }
 
+	// OnGUI runs once for each GUI event, so a frame's time counts in its repaint alone
+	public static float guiDeltaTime ()
+	{
+		return Event.current.type == EventType.Repaint ? Time.deltaTime : 0;
+	}
+
 	public static Vector2 gameSize ()
 	{
 		float padding = 0f;

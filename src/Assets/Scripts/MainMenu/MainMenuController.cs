@@ -151,12 +151,12 @@ public class MainMenuController : MonoBehaviour {
 	//gui
 	void OnGUI() {
 		if(guiShow) {
-			guiAlpha += 1 / guiFadeTime * Time.deltaTime;
+			guiAlpha += 1 / guiFadeTime * Tools.guiDeltaTime();
 			if(guiAlpha > 1) {
 				guiAlpha = 1;
 			}
 		} else {
-			guiAlpha -= 1 / guiFadeTime * Time.deltaTime;
+			guiAlpha -= 1 / guiFadeTime * Tools.guiDeltaTime();
 			if(guiAlpha < 0) {
 				guiAlpha = 0;
 			}
@@ -360,12 +360,12 @@ public class MainMenuController : MonoBehaviour {
 			titleIcon.transform.position = new Vector3(monitorSize.x / 3 * tempPosition.x / 2, basePosition.y, monitorSize.y / 3 * tempPosition.y / 2);
 		} else if(guiShow && guiAlpha == 1f) {
 			if(guiShineShow) {
-				guiShineAlpha += 1 / guiFadeTime * Time.deltaTime;
+				guiShineAlpha += 1 / guiFadeTime * Tools.guiDeltaTime();
 				if(guiShineAlpha > 1) {
 					guiShineShow = false;
 				}
 			} else {
-				guiShineAlpha -= 1 / guiFadeTime * Time.deltaTime;
+				guiShineAlpha -= 1 / guiFadeTime * Tools.guiDeltaTime();
 				if(guiShineAlpha < 0) {
 					guiShineShow = true;
 				}

@@ -24,14 +24,14 @@ public class OpeningScene : MonoBehaviour {
     {
         if (guiShow)
         {
-            guiAlpha += (1.0f / guiFadeTime) * Time.deltaTime;
+            guiAlpha += (1.0f / guiFadeTime) * Tools.guiDeltaTime();
 
             if (guiAlpha > 1.0f)
                 guiAlpha = 1.0f;
         }
         else
         {
-            guiAlpha -= (1.0f / guiFadeTime) * Time.deltaTime;
+            guiAlpha -= (1.0f / guiFadeTime) * Tools.guiDeltaTime();
 
             if (guiAlpha < 0.0f)
                 guiAlpha = 0.0f;
@@ -41,7 +41,7 @@ public class OpeningScene : MonoBehaviour {
 
         if (guiAlpha >= 1.0f)
         {
-            waited = waited + Time.deltaTime;
+            waited = waited + Tools.guiDeltaTime();
         }
         else if (guiAlpha <= 0.0f && !guiShow)
         {
